@@ -1,0 +1,16 @@
+// Stand-in for the Unity engine's Collider2D (plain: no physics; shapes are read by Physics2D.OverlapBoxAll).
+namespace UnityEngine
+{
+    public abstract class Collider2D : Behaviour
+    {
+        [field: SerializeField] public bool isTrigger { get; set; }
+        [field: SerializeField] public Vector2 offset { get; set; }
+
+        // World centre: the position moved by offset scaled by lossyScale (rotation ignored).
+        internal Vector2 WorldCenter()
+        {
+            Vector3 p = transform.position, s = transform.lossyScale;
+            return new Vector2(p.x + offset.x * s.x, p.y + offset.y * s.y);
+        }
+    }
+}

@@ -116,7 +116,7 @@ public class CookieMakeFrostingPen : MonoBehaviour {
         // Once remaining progress is at most 0.15 (Progress 0.85 or more), dragging stops and the
         // pen animates home; this fires on every drag event past that point.
         if (1f - Singleton<GameModel>.Instance.Progress <= 0.15f) {
-            Messenger.DispatchEvent<bool>("TacoMakeSaladDrag", false);
+            Messenger.DispatchEvent<bool>("CookieFrostingPenDrag", false);
             _dragItem.GetComponent<UGUIDrag>().enabled = false;
             dragPositionBack();
         }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Graphics;
 using DG.Tweening;
 using System.Collections;
 

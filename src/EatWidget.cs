@@ -221,7 +221,7 @@ public class EatWidget :BaseWidget
 			float scaleValue = 0.65f;
 			// The per-dish tray position and scale. A GameType not listed here keeps (0,0,0) and
 			// scale 0.65.
-			if (Singleton<GameModel>.Instance.Game == GameType.Caramel){
+			if (Singleton<GameModel>.Instance.Game == GameType.Corn){
 				localPos = new Vector3(3.0f,-20.0f,0.0f);
 				scaleValue = 0.65f;
 			}else if (Singleton<GameModel>.Instance.Game == GameType.Taco){
@@ -254,7 +254,7 @@ public class EatWidget :BaseWidget
 					obj.transform.localPosition = Vector3.zero;
 					var painters = obj.GetComponentsInChildren<RenderTexturePainter>();
 					var canvases = obj.GetComponentsInChildren<Canvas>();
-					if (Singleton<GameModel>.Instance.Game == GameType.Caramel || Singleton<GameModel>.Instance.Game == GameType.Taco){
+					if (Singleton<GameModel>.Instance.Game == GameType.Corn || Singleton<GameModel>.Instance.Game == GameType.Taco){
 						obj.transform.localScale = new Vector3(0.55f,0.55f,0.55f);
 						for (int i = 0; i < painters.Length; ++i) {
 							painters[i].sortingOrder = 6;
@@ -489,7 +489,7 @@ public class EatWidget :BaseWidget
 			// Only checker 0 decides when the dish counts as eaten. The threshold is 60% for most
 			// dishes and 55% for Cake, which also has its finished scribble shown. A GameType not
 			// listed here never reaches "eat again".
-			if (Singleton<GameModel>.Instance.Game == GameType.Caramel || Singleton<GameModel>.Instance.Game == GameType.Taco ||Singleton<GameModel>.Instance.Game == GameType.Cookie) {
+			if (Singleton<GameModel>.Instance.Game == GameType.Corn || Singleton<GameModel>.Instance.Game == GameType.Taco ||Singleton<GameModel>.Instance.Game == GameType.Cookie) {
 				if (_checker [0].Progress >= 0.60f) {
 					showEatAgain (true);
 				}

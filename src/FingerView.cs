@@ -163,11 +163,11 @@ public class FingerView : MonoBehaviour {
 		}
 	}
 
-	public void ShowFingerMove(Vector3 _startPosition,Vector3 _endPosition,int times,float _duration = 1)
+	public void ShowFingerMove(Vector3 _startPosition,Vector3 _endPosition,int loopTimes = -1,float durationTime = 1)
 	{
 		gameObject.SetActive(true);
-		showTimes = times;
-		duration = _duration;
+		showTimes = loopTimes;
+		duration = durationTime;
 
 		startPosition = _startPosition;
 		endPosition = _endPosition;

@@ -49,12 +49,14 @@ public class RewardAds : MonoBehaviour
 	{
 		PluginManager.Instance.OnAdsRewardHandler += OnAdsRewardHandler;
 		PluginManager.Instance.OnAdsShowHandler += OnAdsShowHander;
+		PluginManager.Instance.OnAdsFailedHandler += OnAdsFailedHandler;
 	}
 
 	void OnDisable()
 	{
 		PluginManager.Instance.OnAdsRewardHandler -= OnAdsRewardHandler;
 		PluginManager.Instance.OnAdsShowHandler -= OnAdsShowHander;
+		PluginManager.Instance.OnAdsFailedHandler -= OnAdsFailedHandler;
 	}
 
 	private void OnAdsRewardHandler(string itemName,int amount,bool isSkipped)

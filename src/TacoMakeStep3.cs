@@ -124,6 +124,7 @@ public class TacoMakeStep3 : BaseStep {
 		Messenger.AddListener ("TacoMakeDragInFryPan", dragInFryPan);
 		Messenger.AddListener ("TacoMakeDragInPlate", dragInPlate);
 		Messenger.AddListener ("TacoMakeDragOutPlate", dragOutPlate);
+		Messenger.AddListener<bool, string> ("UguiDragTriggers", clampTriggerHandler);
 	}
 
 	protected override void OnDisable () {
@@ -134,6 +135,19 @@ public class TacoMakeStep3 : BaseStep {
 		Messenger.RemoveListener ("TacoMakeDragInFryPan", dragInFryPan);
 		Messenger.RemoveListener ("TacoMakeDragInPlate", dragInPlate);
 		Messenger.RemoveListener ("TacoMakeDragOutPlate", dragOutPlate);
+		Messenger.RemoveListener<bool, string> ("UguiDragTriggers", clampTriggerHandler);
+	}
+
+	/// <summary>
+	/// The clamp's DragTrigger reports the pan and the plate, the triggers it is dragged over, by
+	/// name; this sends the pan and plate messages. Only a clamp holding the taco goes into the plate.
+	/// </summary>
+	private void clampTriggerHandler (bool status, string trigger) {
+		if (status && trigger == _fryingPan.name) {
+			Messenger.DispatchEvent (GameModel.TACO_DRAGINFRYPAN);
+		} else if (trigger == _plate.name && (isClamp || !status)) {
+			Messenger.DispatchEvent (status ? GameModel.TACO_DRAGINPLATE : GameModel.TACO_DRAGOUTPLATE);
+		}
 	}
 
 

@@ -32,7 +32,7 @@ public static class Utils
     /// <param name="child"></param>
     /// <param name="parent"></param>
     /// <returns></returns>
-    public static T AddChild<T>(GameObject child, Transform parent) where T : Component
+    public static T AddChild<T>(this GameObject child, Transform parent) where T : Component
     {
         // Clones the prefab and keeps the clone's own local position, rotation and scale under the
         // new parent.
@@ -53,7 +53,7 @@ public static class Utils
     /// <param name="child"></param>
     /// <param name="parent"></param>
     /// <returns></returns>
-    public static GameObject addChild(GameObject child, Transform parent)
+    public static GameObject addChild(this GameObject child, Transform parent)
     {
         return addChild(child, parent, true);
     }

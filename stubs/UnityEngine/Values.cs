@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Color and Rect value types.
+// Stand-in for the Unity engine's Color and Rect value types, and the Space enum.
 namespace UnityEngine
 {
     public partial struct Color
@@ -37,4 +37,9 @@ namespace UnityEngine
         public override string ToString() => string.Format(System.Globalization.CultureInfo.InvariantCulture,
             "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
     }
+}
+
+namespace UnityEngine
+{
+    public enum Space { World, Self }
 }

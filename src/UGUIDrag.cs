@@ -1,0 +1,281 @@
+using System;
+using System.Collections.Generic;
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+/// <summary>
+/// Drags a UI object with the pointer. While dragged it follows the pointer and tells the
+/// DragTrigger on this object which trigger colliders it overlaps (OnHover / OnHoverOut).
+/// </summary>
+public class UGUIDrag : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
+{
+    /// <summary>
+    /// A drag started.
+    /// </summary>
+    public event Action<UGUIDrag, PointerEventData> OnBeginDragAction;
+
+    /// <summary>
+    /// The object moved with the pointer.
+    /// </summary>
+    public event Action<UGUIDrag, PointerEventData> OnDragAction;
+
+    /// <summary>
+    /// The pointer that dragged the object was released.
+    /// </summary>
+    public event Action<UGUIDrag, PointerEventData> OnEndDragAction;
+
+    /// <summary>
+    /// When the object is released it tweens back to where the drag started.
+    /// </summary>
+    public bool releaseAutoBack = true;
+
+    /// <summary>
+    /// When set, a drag moves the object under this node (keeping its place on screen), and it
+    /// stays there afterwards, so the start position and BackPosition are in this node's space.
+    /// </summary>
+    public Transform dragingParentNode;
+
+    /// <summary>
+    /// Z angle the object turns to while dragged; 0 leaves its rotation alone.
+    /// </summary>
+    public float dragChangeRotate;
+
+    [SerializeField] private bool _canDrag = true;
+
+    private const float BackDuration = 0.4f;
+
+    private Vector3 _grabOffset;
+    private bool _pressed;
+    private bool _stopped;
+    private bool _hovering;
+    private bool _hasStart;
+    private Vector3 _startPosition;
+    private Vector3 _startEulerAngles;
+
+    /// <summary>
+    /// Whether a new drag may start. Turning it off stops the drag in progress where it is; its
+    /// OnEndDragAction comes when the pointer is released, unless OnPointerDown resumes it first.
+    /// </summary>
+    public bool canDrag
+    {
+        get { return _canDrag; }
+        set
+        {
+            _canDrag = value;
+            if (!value && isDragging)
+            {
+                isDragging = false;
+                _stopped = true;
+            }
+        }
+    }
+
+    /// <summary>
+    /// True while the object follows the pointer.
+    /// </summary>
+    public bool isDragging { get; private set; }
+
+    /// <summary>
+    /// Takes the grab point. Called by hand during a stopped drag, it resumes the drag from where
+    /// the object now is.
+    /// </summary>
+    public void OnPointerDown(PointerEventData eventData)
+    {
+        if (!enabled || !canDrag)
+        {
+            return;
+        }
+        _grabOffset = transform.position - pointerWorld(eventData.position);
+        _pressed = true;
+        if (_stopped)
+        {
+            _stopped = false;
+            isDragging = true;
+        }
+    }
+
+    public void OnPointerUp(PointerEventData eventData)
+    {
+        release(eventData);
+    }
+
+    public void OnBeginDrag(PointerEventData eventData)
+    {
+        if (!enabled || !canDrag)
+        {
+            return;
+        }
+        if (!_pressed)
+        {
+            _grabOffset = transform.position - pointerWorld(eventData.pressPosition);
+        }
+        if (dragingParentNode != null && transform.parent != dragingParentNode)
+        {
+            transform.SetParent(dragingParentNode, true);
+        }
+        _startPosition = transform.localPosition;
+        _startEulerAngles = transform.localEulerAngles;
+        _hasStart = true;
+        _hovering = false;
+        _stopped = false;
+        isDragging = true;
+        if (dragChangeRotate != 0)
+        {
+            transform.DOLocalRotate(new Vector3(0, 0, dragChangeRotate), 0.2f);
+        }
+        if (OnBeginDragAction != null)
+        {
+            OnBeginDragAction(this, eventData);
+        }
+    }
+
+    public void OnDrag(PointerEventData eventData)
+    {
+        if (!isDragging)
+        {
+            return;
+        }
+        transform.position = pointerWorld(eventData.position) + _grabOffset;
+        checkTriggers();
+        if (isDragging && OnDragAction != null)
+        {
+            OnDragAction(this, eventData);
+        }
+    }
+
+    public void OnEndDrag(PointerEventData eventData)
+    {
+        release(eventData);
+    }
+
+    /// <summary>
+    /// Tweens the object back to where the last drag started (and to its rotation then, when
+    /// dragChangeRotate turned it).
+    /// </summary>
+    public void BackPosition()
+    {
+        if (!_hasStart)
+        {
+            return;
+        }
+        transform.DOLocalMove(_startPosition, BackDuration);
+        if (dragChangeRotate != 0)
+        {
+            transform.DOLocalRotate(_startEulerAngles, BackDuration);
+        }
+    }
+
+    void OnDisable()
+    {
+        // A disabled drag ends quietly: no release event, no spring back.
+        isDragging = false;
+        _stopped = false;
+        _pressed = false;
+        _hovering = false;
+    }
+
+    private void release(PointerEventData eventData)
+    {
+        _pressed = false;
+        if (!enabled || (!isDragging && !_stopped))
+        {
+            return;
+        }
+        isDragging = false;
+        _stopped = false;
+        _hovering = false;
+        if (OnEndDragAction != null)
+        {
+            OnEndDragAction(this, eventData);
+        }
+        if (releaseAutoBack && this != null)
+        {
+            BackPosition();
+        }
+    }
+
+    // The canvas is screen-space overlay, so a screen point is also a world point.
+    private Vector3 pointerWorld(Vector2 screen)
+    {
+        return new Vector3(screen.x, screen.y, transform.position.z);
+    }
+
+    // Sends OnHover with the trigger colliders under this object on every drag move, and
+    // OnHoverOut once when it leaves them.
+    private void checkTriggers()
+    {
+        Vector2 center;
+        Vector2 size;
+        getBox(out center, out size);
+        List<Collider2D> hits = new List<Collider2D>();
+        foreach (Collider2D col in Physics2D.OverlapBoxAll(center, size, 0))
+        {
+            if (col.isTrigger && !isOwn(col.transform))
+            {
+                hits.Add(col);
+            }
+        }
+        // Only an object with a DragTrigger listens, so nothing is sent to others.
+        bool listens = GetComponent<DragTrigger>() != null;
+        if (hits.Count > 0)
+        {
+            _hovering = true;
+            if (listens)
+            {
+                gameObject.SendMessage("OnHover", hits.ToArray());
+            }
+        }
+        else if (_hovering)
+        {
+            _hovering = false;
+            if (listens)
+            {
+                gameObject.SendMessage("OnHoverOut");
+            }
+        }
+    }
+
+    // The world box of this object's own collider, or of its rect when it has none.
+    private void getBox(out Vector2 center, out Vector2 size)
+    {
+        Vector3 scale = transform.lossyScale;
+        scale = new Vector3(Mathf.Abs(scale.x), Mathf.Abs(scale.y), Mathf.Abs(scale.z));
+        center = transform.position;
+        size = Vector2.zero;
+        Collider2D own = GetComponent<Collider2D>();
+        RectTransform rect = transform as RectTransform;
+        if (own != null)
+        {
+            center = new Vector2(center.x + own.offset.x * transform.lossyScale.x, center.y + own.offset.y * transform.lossyScale.y);
+        }
+        BoxCollider2D box = own as BoxCollider2D;
+        CircleCollider2D circle = own as CircleCollider2D;
+        if (box != null && (box.size.x != 0 || box.size.y != 0))
+        {
+            size = box.size;
+        }
+        else if (circle != null)
+        {
+            size = new Vector2(circle.radius * 2, circle.radius * 2);
+            scale.y = scale.x;
+        }
+        else if (rect != null)
+        {
+            size = new Vector2(rect.rect.width, rect.rect.height);
+        }
+        size = new Vector2(size.x * scale.x, size.y * scale.y);
+    }
+
+    private bool isOwn(Transform other)
+    {
+        for (Transform t = other; t != null; t = t.parent)
+        {
+            if (t == transform)
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+}

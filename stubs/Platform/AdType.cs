@@ -1,0 +1,11 @@
+// Stand-in for the platform ad service's ad kinds (plain: no ad is ever shown).
+
+/// <summary>Kinds of ad the device's ad service shows.</summary>
+public enum AdType
+{
+    /// <summary>A full-screen ad between scenes.</summary>
+    InterstitialAds,
+
+    /// <summary>A rewarded video.</summary>
+    VideoAds
+}

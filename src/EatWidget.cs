@@ -147,6 +147,7 @@ public class EatWidget :BaseWidget
 		private void beginAnimation()
 		{
 			//游戏开始
+			_painterButton.gameObject.SetActive (true);
 			_painter = _painterButton.transform.GetComponentsInChildren<RenderTexturePainter> ();
 			for (int i = 0; i < _painter.Length; ++i) {
 				_checker [i] = _painter [i].GetComponent<PaintCompleteChecker> ();
@@ -159,7 +160,6 @@ public class EatWidget :BaseWidget
 				_checker [i].Reset ();
 			}
 
-			_painterButton.gameObject.SetActive (true);
 			_eatButton.gameObject.SetActive (true);
 			_serveButton.gameObject.SetActive (true);
 		}

@@ -9,6 +9,5 @@ public enum GameType
     Taco,
     Rice,
     Cookie,
-    Cake,
-    Caramel
+    Cake
 }

@@ -22,7 +22,8 @@ public class CakeMakeScene : BaseScene
         // Inspector flag; when off, the view is not opened automatically from here.
         if (start)
         {
-            ViewManager.Instance.OpenView<CakeMakeView>(null).Open();
+            // OpenView already opens the view; a second Open counted the game twice.
+            ViewManager.Instance.OpenView<CakeMakeView>(null);
         }
     }
 

@@ -228,7 +228,8 @@ public class CakeMakeStep4 : BaseStep
 
         _blenderHand.gameObject.SetActive(true);
         _blenderHand.transform.DOLocalRotate(new Vector3(0, 0, -20), 0.8f);
-        _blenderHand.transform.DOLocalPath(pos, 1, PathType.CatmullRom, PathMode.Full3D, 10, null);
+        // The blender is let go for dragging once it arrives, as the shell tool is (nothing else turned canDrag back on).
+        _blenderHand.transform.DOLocalPath(pos, 1, PathType.CatmullRom, PathMode.Full3D, 10, null).OnComplete(() => _blenderHand.canDrag = true);
     }
 
     private void blenderHandExitAnimation()

@@ -79,7 +79,7 @@ public static class Kit
     /// <summary>
     /// Fills every empty serialized field of c that holds objects (a GameObject, a component, or an array or list
     /// of them) with new children named after the field: counts names the length of a list field (default 3).
-    /// The game's own components made this way are wired too, one level down.
+    /// The game's own components made this way are wired too, one level down (but for UGUIDrag).
     /// </summary>
     public static T Wire<T>(T c, params (string field, int count)[] counts) where T : Component
     {
@@ -143,7 +143,8 @@ public static class Kit
             go.AddComponent<Image>();
         }
         var made = go.GetComponent(t) ?? go.AddComponent(t);
-        if (depth > 1 && t.Assembly == typeof(GameModel).Assembly)
+        // A drag's dragingParentNode stays empty unless the test gives it one.
+        if (depth > 1 && t.Assembly == typeof(GameModel).Assembly && t != typeof(UGUIDrag))
         {
             Wire(made, depth - 1, new (string, int)[0]);
         }

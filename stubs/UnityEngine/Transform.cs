@@ -132,7 +132,8 @@ namespace UnityEngine
         public Vector2 anchoredPosition
         {
             get => new Vector2(_localPosition.x, _localPosition.y);
-            set => _localPosition = new Vector3(value.x, value.y, _localPosition.z);
+            // A root Canvas drives its own rect (as in Unity): assigning its anchoredPosition has no lasting effect.
+            set { if (_parent == null && GetComponent<Canvas>() != null) return; _localPosition = new Vector3(value.x, value.y, _localPosition.z); }
         }
         public Vector3 anchoredPosition3D { get => _localPosition; set => _localPosition = value; }
         public Vector2 sizeDelta { get => _sizeDelta; set => _sizeDelta = value; }

@@ -20,7 +20,7 @@ public class CookieMakeScene : BaseScene
         // The view opens automatically only when start is ticked.
         if (start)
         {
-            ViewManager.Instance.OpenView<CookieMakeView>().Open();
+            ViewManager.Instance.OpenView<CookieMakeView>();
         }
     } 
 

@@ -98,6 +98,9 @@ public class CookieMakeStep3 : BaseStep
     void beginAnimation()
     {
 		AudioManager.Instance.PlaySoundEffect(SoundConfig.VO_Pick_flavor);
+        // The menu starts with no flavour, so an earlier cookie's flavour plays its entry again
+        // when it is picked (foodChooseCallBack compares with GameModel.ChooseFood).
+        Singleton<GameModel>.Instance.ChooseFood = CookieChooseMaterials.None;
         // This LockedID is set before the widget opens.
         Singleton<LockModel>.Instance.LockedID = "CookieMakeView_Step3";
         // The widget reference is kept so that every click handler can close it once the player

@@ -273,7 +273,9 @@ public class CookieMakeStep4 : BaseStep {
         _blenderHand.gameObject.SetActive(true);
         _blenderHand.transform.DOLocalRotate(new Vector3(0, 0, -20), 0.8f);
 
-        _blenderHand.transform.DOLocalPath(posi, 1f);
+        // The blender is let go for dragging once it arrives, as the shell tool is (nothing else
+        // turned canDrag back on).
+        _blenderHand.transform.DOLocalPath(posi, 1f).OnComplete(() => _blenderHand.canDrag = true);
     }
 
     void blenderHandExitAnimation()

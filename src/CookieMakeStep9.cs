@@ -186,10 +186,13 @@ public class CookieMakeStep9 : BaseStep
         else
         {
             AudioManager.Instance.StopMusicByPath(SoundConfig.Sound_SmearCream);
-            // Release restores the pen's idle sprite; Click must be non-null here, since this path
-            // reads it.
-            Click._dragItem.url = "CCATS1073/UI/cookie/9/pen1/" + "frostiong_pen" + chooseIndex + ".png";
-            Click._dragItem.LoadSprite();
+            // Release restores the pen's idle sprite. Reaching 85% mid-drag has already cleared
+            // Click (Update) and sent the pen home, so then there is no pen to restore.
+            if (Click != null)
+            {
+                Click._dragItem.url = "CCATS1073/UI/cookie/9/pen1/" + "frostiong_pen" + chooseIndex + ".png";
+                Click._dragItem.LoadSprite();
+            }
             // Progress is the covered fraction, so this passes once at least 85% is painted.
             if (1-Singleton<GameModel>.Instance.Progress <= 0.15f)
             {

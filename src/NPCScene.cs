@@ -21,7 +21,7 @@ public class NPCScene : BaseScene
         // The view opens automatically only when start is ticked.
         if (start)
         {
-            ViewManager.Instance.OpenView<CharacterView>().Open();
+            ViewManager.Instance.OpenView<CharacterView>();
         }
     }
 

@@ -48,6 +48,8 @@ public class UGUIDrag : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
     private Vector3 _grabOffset;
     private bool _pressed;
     private bool _stopped;
+    // The DragTrigger was last told OnHover; kept across drags, so it hears OnHoverOut once the
+    // object is found clear of the triggers again.
     private bool _hovering;
     private bool _hasStart;
     private Vector3 _startPosition;
@@ -117,7 +119,6 @@ public class UGUIDrag : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
         _startPosition = transform.localPosition;
         _startEulerAngles = transform.localEulerAngles;
         _hasStart = true;
-        _hovering = false;
         _stopped = false;
         isDragging = true;
         if (dragChangeRotate != 0)
@@ -172,7 +173,6 @@ public class UGUIDrag : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
         isDragging = false;
         _stopped = false;
         _pressed = false;
-        _hovering = false;
     }
 
     private void release(PointerEventData eventData)
@@ -184,7 +184,6 @@ public class UGUIDrag : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
         }
         isDragging = false;
         _stopped = false;
-        _hovering = false;
         if (OnEndDragAction != null)
         {
             OnEndDragAction(this, eventData);

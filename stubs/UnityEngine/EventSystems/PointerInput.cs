@@ -121,7 +121,12 @@ namespace UnityEngine.EventSystems
 
         private static void SendOn<T>(GameObject go, System.Action<T> call) where T : class
         {
-            foreach (T h in Handlers<T>(go)) call(h);
+            // As Unity's event system does, a handler's exception is logged and the others still run.
+            foreach (T h in Handlers<T>(go))
+            {
+                try { call(h); }
+                catch (System.Exception e) { Debug.LogException(e); }
+            }
         }
     }
 }

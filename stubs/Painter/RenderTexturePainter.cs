@@ -30,12 +30,6 @@ public class RenderTexturePainter : MonoBehaviour
         set { _sortingOrder = value; }
     }
 
-    /// <summary>Painted fraction of the area, 0..1.</summary>
-    public float Coverage
-    {
-        get { return _grid.Fraction; }
-    }
-
     /// <summary>Prepares the canvas for painting: the stroke starts afresh.</summary>
     public void Init()
     {

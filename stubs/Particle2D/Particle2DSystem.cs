@@ -11,14 +11,10 @@ public class Particle2DSystem : MonoBehaviour
     /// <summary>True once Play() has been called.</summary>
     public bool isPlaying { get; private set; }
 
-    /// <summary>How many times Play() has been called.</summary>
-    public int PlayCount { get; private set; }
-
     /// <summary>Starts the effect.</summary>
     public void Play()
     {
         isPlaying = true;
-        PlayCount++;
         Debug.Log("Particle2DSystem " + name + ": Play");
     }
 }

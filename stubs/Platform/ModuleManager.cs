@@ -1,12 +1,10 @@
 // Stand-in for the platform's module tracker, which reports the screen ("module") being entered (plain: records and logs).
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>Records each module the game enters.</summary>
 public class ModuleManager
 {
     private static ModuleManager _instance;
-    private readonly List<string> _entered = new List<string>();
 
     static ModuleManager()
     {
@@ -27,17 +25,10 @@ public class ModuleManager
     /// <summary>Key of the module entered last, or null.</summary>
     public string Current { get; private set; }
 
-    /// <summary>Keys of every module entered, in order.</summary>
-    public IReadOnlyList<string> Entered
-    {
-        get { return _entered; }
-    }
-
     /// <summary>Enters a module; sceneChange is true when it is entered during a scene change.</summary>
     public void EnterModule(string moduleKey, bool sceneChange)
     {
         Current = moduleKey;
-        _entered.Add(moduleKey);
         Debug.Log("ModuleManager: enter " + moduleKey + " (" + sceneChange + ")");
     }
 }

@@ -13,11 +13,7 @@ public class PluginManager
 
     static PluginManager()
     {
-        Player.OnReset += () =>
-        {
-            _instance = null;
-            netAvailable = true;
-        };
+        Player.OnReset += () => _instance = null;
     }
 
     /// <summary>The one bridge (a fresh one after Player.Reset).</summary>
@@ -31,8 +27,8 @@ public class PluginManager
         }
     }
 
-    /// <summary>Whether the device is online: true (a test may set false; Player.Reset sets it back).</summary>
-    public static bool netAvailable { get; set; } = true;
+    /// <summary>Whether the device is online: always.</summary>
+    public static bool netAvailable { get; } = true;
 
     /// <summary>Native alerts.</summary>
     public readonly InternalSDK internalSDk = new InternalSDK();
@@ -112,7 +108,7 @@ public class PluginManager
         PluginRunner.NextFrame(() =>
         {
             if (callback != null)
-                callback(netAvailable ? "0" : "-1");
+                callback("0");
         });
     }
 
@@ -129,47 +125,10 @@ public class PluginManager
             OnPurchaseSuccessEvent(productId);
     }
 
-    /// <summary>For tests only: the restore query answers with these ids.</summary>
-    public void RaiseRestoreQuerySuccess(params string[] productIds)
-    {
-        if (OnRestoreQuerySuccessEvent != null)
-            OnRestoreQuerySuccessEvent(productIds);
-    }
-
-    /// <summary>For tests only: the store reports that productId was restored.</summary>
-    public void RaiseRestoreSuccess(string productId)
-    {
-        if (OnRestoreSuccessEvent != null)
-            OnRestoreSuccessEvent(productId);
-    }
-
-    /// <summary>For tests only: an ad of this kind starts showing.</summary>
-    public void RaiseAdsShow(AdType type)
-    {
-        if (OnAdsShowHandler != null)
-            OnAdsShowHandler(type);
-    }
-
     /// <summary>For tests only: a rewarded video ends with this reward.</summary>
     public void RaiseAdsReward(string itemName, int amount, bool isSkipped)
     {
         if (OnAdsRewardHandler != null)
             OnAdsRewardHandler(itemName, amount, isSkipped);
-    }
-
-    /// <summary>For tests only: an ad of this kind fails.</summary>
-    public void RaiseAdsFailed(AdType type)
-    {
-        if (OnAdsFailedHandler != null)
-            OnAdsFailedHandler(type);
-    }
-
-    /// <summary>For tests only: an ad of this kind is about to close, then closes.</summary>
-    public void RaiseAdsClosed(AdType type)
-    {
-        if (OnAdsWillRemoveHandler != null)
-            OnAdsWillRemoveHandler(type);
-        if (OnAdsRemoveHandler != null)
-            OnAdsRemoveHandler(type);
     }
 }

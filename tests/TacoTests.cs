@@ -1,0 +1,208 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// Making the taco: the menu's taco reaching its scene and view, the shell choice, frying with the
+/// clamp, the meat on the taco, the cheese and the eat widget at the end.
+/// </summary>
+public class TacoTests : GameTest
+{
+    [Fact]
+    public void TheMenusTacoOpensTheTacoViewWhoseShellChoiceSetsTheTacoType()
+    {
+        Register();
+        Kit.RegisterView<FoodChooseView>(v =>
+        {
+            var foods = WidgetKit.Get<List<RectTransform>>(v, "_foodList");
+            var pages = new[] { Kit.Node("page1", v.transform), Kit.Node("page2", v.transform), Kit.Node("page3", v.transform) };
+            var names = new[] { "Taco", "Corn", "Cookie", "Cake", "Rice" };
+            for (int i = 0; i < foods.Count; i++)
+            {
+                foods[i].name = names[i];
+                foods[i].SetParent(pages[i == 0 ? 0 : 2 - i % 2].transform, false);
+            }
+            foods[0].localPosition = new Vector3(0, 200, 0);
+            WidgetKit.Get<Button>(v, "_cookButton").transform.localPosition = new Vector3(0, -300, 0);
+        }, ("_foodList", 5));
+        Player.RegisterScene("TacoMake", TacoScene);
+        Player.Build(() => Player.SetField(Kit.Canvas().gameObject.AddComponent<FoodChooseScene>(), "start", true));
+        Player.Frame();
+
+        Player.Tap(Kit.At(Kit.Find("Taco")));
+        Player.Tap(Kit.At(WidgetKit.Get<Button>(ViewManager.Instance.GetView<FoodChooseView>(), "_cookButton")));
+        Assert.True(Player.RunUntil(() => ViewManager.Instance.GetView<TacoView>() != null, 5));
+        Assert.Equal("TacoMake", SceneManger.Instance.currentScene);
+
+        var steps = WidgetKit.Get<List<BaseStep>>(ViewManager.Instance.GetView<TacoView>(), "_steps");
+        Player.Run(1.6f);
+        Player.Tap(Kit.At(WidgetKit.Get<Button>(steps[0], "_type2Button")));
+        // The second shell needs no rolling: step 2 passes it on to the frying.
+        Assert.True(Player.RunUntil(() => Singleton<GameModel>.Instance.CurrentStep == 2, 3));
+        Assert.Equal(2, Singleton<GameModel>.Instance.TacoType);
+        Assert.True(steps[2].gameObject.activeSelf);
+        Assert.False(steps[0].gameObject.activeSelf);
+        Assert.DoesNotContain(Player.Logs, l => l.StartsWith("Exception"));
+    }
+
+    [Fact]
+    public void TheFriedTacoLiftedByTheClampAndCarriedToThePlateFinishesTheFrying()
+    {
+        Register();
+        TacoMakeStep3 step = null;
+        Player.Build(() =>
+        {
+            var canvas = Kit.Canvas();
+            ViewManager.Instance.Init(canvas);
+            step = Step3(canvas);
+            step.StepNumber = 2;
+        });
+        int finished = -1;
+        Messenger.AddListener<int>("GameFinishStep", s => finished = s);
+        step.Begin();
+        var taco = WidgetKit.Get<DynamicAsset>(step, "_panTaco1");
+        Assert.True(Player.RunUntil(() => taco.url == "CCATS1073/UI/taco/3/taco4.png", 40));
+        Player.Run(1);
+        Assert.True(Singleton<GameModel>.Instance.Progress >= 1);
+
+        // The player takes the taco with the clamp and lets go over the pan: the clamp springs back.
+        var clamp = WidgetKit.Get<UGUIDrag>(step, "_clamp");
+        Player.Drag(Kit.At(clamp), Kit.At(WidgetKit.Get<RectTransform>(step, "_fryingPan")));
+        Assert.Same(WidgetKit.Get<RectTransform>(step, "_clampFood"), taco.transform.parent);
+        Player.Run(0.5f);
+        var plate = WidgetKit.Get<RectTransform>(step, "_plate");
+        Player.Drag(Kit.At(clamp), Kit.At(plate));
+
+        Assert.True(Player.RunUntil(() => finished == 2, 5));
+        Assert.Same(plate, taco.transform.parent);
+        // The bar closed with the frying, and the progress it kept went back to 0.
+        Assert.Null(Object.FindObjectOfType<ProgressWidget>());
+        Assert.Equal(0, Singleton<GameModel>.Instance.Progress);
+        Assert.DoesNotContain(Player.Logs, l => l.StartsWith("Exception"));
+    }
+
+    [Fact]
+    public void AMeatDraggedOntoTheTacoIsAddedToIt()
+    {
+        Register();
+        TacoMakeStep4 step = null;
+        Player.Build(() =>
+        {
+            var canvas = Kit.Canvas();
+            ViewManager.Instance.Init(canvas);
+            step = Step4(canvas);
+        });
+        step.Begin();
+        var grid = WidgetKit.Get<RectTransform>(step, "grid");
+        Assert.True(Player.RunUntil(() => grid.childCount == 10, 10));
+        Player.Run(0.7f);
+
+        var meat = grid.Find("1").GetComponent<TacoAddFood>();
+        Player.Drag(Kit.At(meat._materialsDrag), Kit.At(WidgetKit.Get<RectTransform>(step, "_platTaco1Food")));
+        Player.Run(1);
+
+        var added = WidgetKit.Get<DynamicAsset>(step, "_plateTaco1Meat");
+        Assert.True(added.gameObject.activeSelf);
+        Assert.Equal("CCATS1073/UI/taco/5-6/taco/meat/1.png", added.url);
+        Assert.True(WidgetKit.Get<Button>(step, "nextButton").gameObject.activeSelf);
+        Assert.DoesNotContain(Player.Logs, l => l.StartsWith("Exception"));
+    }
+
+    [Fact]
+    public void AfterTheCheeseTheTacoViewOpensTheEatWidget()
+    {
+        Register();
+        Singleton<GameModel>.Instance.Game = GameType.Taco;
+        Player.Build(TacoScene);
+        Player.Frame();
+        var steps = WidgetKit.Get<List<BaseStep>>(ViewManager.Instance.GetView<TacoView>(), "_steps");
+        // Shell, rolling, frying and fillings, each played in the tests above, end as the steps end them.
+        for (int i = 0; i < 4; i++)
+        {
+            steps[i].SendFinishMessage();
+        }
+        var cheese = WidgetKit.Items(10);
+        Player.Tap(Kit.At(cheese["1"]));
+        Player.Run(1);
+        Player.Tap(Kit.At(WidgetKit.Get<RectTransform>(steps[4], "_grinder")));
+        var next = WidgetKit.Get<Button>(steps[4], "nextButton");
+        Assert.True(Player.RunUntil(() => next.gameObject.activeInHierarchy, 5));
+        Player.Tap(Kit.At(next));
+
+        Assert.True(Player.RunUntil(() => Object.FindObjectOfType<EatWidget>() != null, 3));
+        Assert.True(WidgetKit.Get<List<Button>>(Object.FindObjectOfType<EatWidget>(), "_games")[0].gameObject.activeSelf);
+        Assert.DoesNotContain(Player.Logs, l => l.StartsWith("Exception"));
+    }
+
+    /// <summary>The prefabs the taco scene loads: the view with its five steps and the widgets they open.</summary>
+    static void Register()
+    {
+        Kit.RegisterSceneManger();
+        WidgetKit.Finger();
+        WidgetKit.Progress();
+        WidgetKit.Dec();
+        Kit.RegisterView<EatWidget>(w => WidgetKit.Get<List<Button>>(w, "_games")[0].name = "Taco");
+        Kit.RegisterView<TacoView>(v =>
+        {
+            v.start = true;
+            WidgetKit.Get<LockedObj>(v, "_locked").gameObject.AddComponent<Button>();
+            var steps = new List<BaseStep> { Step1(v.transform), Kit.Wire(Kit.Node<TacoMakeStep2>("TacoMakeStep2", v.transform)),
+                Step3(v.transform), Step4(v.transform), WidgetKit.Step5(v.transform) };
+            for (int i = 0; i < steps.Count; i++)
+            {
+                steps[i].StepNumber = i;
+                steps[i].gameObject.SetActive(false);
+            }
+            Player.SetField(v, "_steps", steps);
+        }, ("_steps", 0));
+    }
+
+    /// <summary>The "TacoMake" scene: its canvas carries the scene host, set to open the view.</summary>
+    static void TacoScene()
+    {
+        Player.SetField(Kit.Canvas().gameObject.AddComponent<TacoMakeScene>(), "start", true);
+    }
+
+    static TacoMakeStep1 Step1(Transform parent)
+    {
+        var step = Kit.Wire(Kit.Node<TacoMakeStep1>("TacoMakeStep1", parent));
+        WidgetKit.Get<Button>(step, "_type1Button").gameObject.AddComponent<AngleAnimation>();
+        WidgetKit.Get<Button>(step, "_type2Button").gameObject.AddComponent<AngleAnimation>();
+        return step;
+    }
+
+    /// <summary>The frying step: the pan and the plate carry the clamp's trigger colliders.</summary>
+    static TacoMakeStep3 Step3(Transform parent)
+    {
+        var step = Kit.Wire(Kit.Node<TacoMakeStep3>("TacoMakeStep3", parent));
+        var clamp = WidgetKit.Get<UGUIDrag>(step, "_clamp");
+        clamp.gameObject.AddComponent<Button>();
+        clamp.gameObject.AddComponent<DragTrigger>();
+        WidgetKit.Get<RectTransform>(step, "_clampFood").SetParent(clamp.transform, false);
+        WidgetKit.Get<RectTransform>(step, "_bg").GetComponent<Image>().raycastTarget = false;
+        WidgetKit.Get<DynamicAsset>(step, "_panTaco1").url = "CCATS1073/UI/taco/3/taco1.png";
+        foreach (var (field, width) in new[] { ("_fryingPan", 300), ("_plate", 200) })
+        {
+            var trigger = WidgetKit.Get<RectTransform>(step, field);
+            trigger.sizeDelta = new Vector2(width, 120);
+            trigger.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+        }
+        return step;
+    }
+
+    /// <summary>The fillings step: the food template's drag copy aims at the taco on the plate.</summary>
+    static TacoMakeStep4 Step4(Transform parent)
+    {
+        var step = Kit.Wire(Kit.Node<TacoMakeStep4>("TacoMakeStep4", parent));
+        var food = WidgetKit.Get<TacoAddFood>(step, "_materialsItem");
+        food.GetComponent<Image>().raycastTarget = false;
+        WidgetKit.Get<DynamicAsset>(food, "_materials").GetComponent<Image>().raycastTarget = false;
+        food._materialsDrag.gameObject.AddComponent<DynamicAsset>();
+        Player.SetField(food._materialsDrag, "point", WidgetKit.Get<RectTransform>(step, "_platTaco1Food"));
+        WidgetKit.Get<LockedObj>(food, "_lockedObj").gameObject.AddComponent<Button>();
+        food.gameObject.SetActive(false);
+        WidgetKit.Get<DynamicAsset>(step, "_plateTaco1Meat").gameObject.SetActive(false);
+        return step;
+    }
+}

@@ -22,9 +22,9 @@ public class CakeTests : GameTest
         Messenger.AddListener<int>("GameFinishStep", s => finished = s);
         Player.Run(3.2f);
 
-        Player.Tap(Kit.At(CakeKit.F<RectTransform>(step1, "_milk")));
-        Player.Tap(Kit.At(CakeKit.F<Button>(step1, "_salt")));
-        var spoon = CakeKit.F<UGUIDrag>(step1, "_spoonForBakingPowder");
+        Player.Tap(Kit.At(Kit.Get<RectTransform>(step1, "_milk")));
+        Player.Tap(Kit.At(Kit.Get<Button>(step1, "_salt")));
+        var spoon = Kit.Get<UGUIDrag>(step1, "_spoonForBakingPowder");
         Player.Tap(Kit.At(spoon));
         Player.Run(0.6f);
         Player.Drag(Kit.At(spoon), Kit.At(Kit.Find("trigger_Bowl")));
@@ -50,7 +50,7 @@ public class CakeTests : GameTest
 
         var eat = WidgetManager.GetWidget<EatWidget>();
         Assert.True(eat.gameObject.activeSelf);
-        Assert.True(CakeKit.F<List<Button>>(eat, "_games")[0].gameObject.activeSelf);
+        Assert.True(Kit.Get<List<Button>>(eat, "_games")[0].gameObject.activeSelf);
         Assert.NotNull(Singleton<GameModel>.Instance.Picture);
         Assert.False(steps[9].gameObject.activeSelf);
         Assert.DoesNotContain(Player.Logs, l => l.StartsWith("Exception"));
@@ -63,7 +63,7 @@ public class CakeTests : GameTest
         var store = WidgetManager.GetWidget<MiniStoreWidget>();
         Assert.True(store.gameObject.activeSelf);
 
-        Player.Click(CakeKit.F<Button>(store, "_allFoodButton"));
+        Player.Click(Kit.Get<Button>(store, "_allFoodButton"));
         Player.Run(1);
         Assert.False(steps[0].gameObject.activeSelf);
 
@@ -83,10 +83,10 @@ public class CakeTests : GameTest
         Player.RegisterScene("FoodChoose", () => Kit.Node("menu"));
         Player.Run(0.5f);
 
-        Player.Click(CakeKit.F<Button>(ViewManager.Instance.GetView<CakeMakeView>(), "_homeButton"));
+        Player.Click(Kit.Get<Button>(ViewManager.Instance.GetView<CakeMakeView>(), "_homeButton"));
         var tips = WidgetManager.GetWidget<TipsWidget>();
-        Assert.True(CakeKit.F<Transform>(tips, "_tips").Find("StartOver").gameObject.activeSelf);
-        Player.Click(CakeKit.F<Button>(tips, "_yesButton"));
+        Assert.True(Kit.Get<Transform>(tips, "_tips").Find("StartOver").gameObject.activeSelf);
+        Player.Click(Kit.Get<Button>(tips, "_yesButton"));
 
         Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == "FoodChoose", 3));
         Assert.Equal("food1.0_select", ModuleManager.Instance.Current);
@@ -99,23 +99,23 @@ public class CakeTests : GameTest
     {
         var step = CakeKit.Step<CakeMakeStep4>(3, s =>
         {
-            CakeKit.F<RectTransform>(s, "_materials").gameObject.AddComponent<ScaleAnimation>().scaleList = CakeKit.Pulse();
-            CakeKit.F<DynamicAsset>(s, "_mixture").gameObject.AddComponent<ScaleAnimation>().scaleList = CakeKit.Pulse();
+            Kit.Get<RectTransform>(s, "_materials").gameObject.AddComponent<ScaleAnimation>().scaleList = CakeKit.Pulse();
+            Kit.Get<DynamicAsset>(s, "_mixture").gameObject.AddComponent<ScaleAnimation>().scaleList = CakeKit.Pulse();
             foreach (var tool in new[] { "_shellBreaking", "_blenderHand" })
             {
-                var drag = CakeKit.F<UGUIDrag>(s, tool);
+                var drag = Kit.Get<UGUIDrag>(s, tool);
                 drag.gameObject.AddComponent<DragTrigger>();
                 drag.gameObject.AddComponent<DynamicAsset>();
             }
-            CakeKit.F<UGUIDrag>(s, "_shellBreaking").gameObject.AddComponent<FrameAnimation>();
-            CakeKit.Trigger(CakeKit.F<GameObject>(s, "_triggerBowl"), "trigger_bowl", 100, -60, 300, 200);
-            CakeKit.Trigger(CakeKit.F<GameObject>(s, "_triggerMix"), "trigger_mix", 100, -60, 300, 200);
+            Kit.Get<UGUIDrag>(s, "_shellBreaking").gameObject.AddComponent<FrameAnimation>();
+            CakeKit.Trigger(Kit.Get<GameObject>(s, "_triggerBowl"), "trigger_bowl", 100, -60, 300, 200);
+            CakeKit.Trigger(Kit.Get<GameObject>(s, "_triggerMix"), "trigger_mix", 100, -60, 300, 200);
         });
         int finished = -1;
         Messenger.AddListener<int>("GameFinishStep", s => finished = s);
         Player.Run(1.2f);
-        var blender = CakeKit.F<UGUIDrag>(step, "_blenderHand");
-        Player.Drag(Kit.At(blender), Kit.At(CakeKit.F<GameObject>(step, "_triggerBowl")));
+        var blender = Kit.Get<UGUIDrag>(step, "_blenderHand");
+        Player.Drag(Kit.At(blender), Kit.At(Kit.Get<GameObject>(step, "_triggerBowl")));
         Player.Run(0.6f);
         var model = Singleton<GameModel>.Instance;
 
@@ -142,24 +142,24 @@ public class CakeTests : GameTest
     {
         var step = CakeKit.Step<CakeMakeStep7>(6, s =>
         {
-            CakeKit.F<GameObject>(s, "_coverButtonView").AddComponent<ScaleAnimation>().scaleList = new List<Vector3> { Vector3.zero, Vector3.one };
-            CakeKit.F<GameObject>(s, "_light").SetActive(false);
-            CakeKit.F<Button>(s, "_coverButton").transform.localPosition = new Vector3(0, -420, 0);
-            CakeKit.F<Button>(s, "_timeButton").transform.localPosition = new Vector3(-300, -420, 0);
-            CakeKit.F<Button>(s, "_temperatureButton").transform.localPosition = new Vector3(300, -420, 0);
+            Kit.Get<GameObject>(s, "_coverButtonView").AddComponent<ScaleAnimation>().scaleList = new List<Vector3> { Vector3.zero, Vector3.one };
+            Kit.Get<GameObject>(s, "_light").SetActive(false);
+            Kit.Get<Button>(s, "_coverButton").transform.localPosition = new Vector3(0, -420, 0);
+            Kit.Get<Button>(s, "_timeButton").transform.localPosition = new Vector3(-300, -420, 0);
+            Kit.Get<Button>(s, "_temperatureButton").transform.localPosition = new Vector3(300, -420, 0);
         }, "_coverButton", "_timeButton", "_temperatureButton");
         int finished = -1;
         Messenger.AddListener<int>("GameFinishStep", s => finished = s);
         Player.Run(5.5f);
-        var light = CakeKit.F<GameObject>(step, "_light");
-        var dial = CakeKit.F<RectTransform>(step, "_timeShow");
+        var light = Kit.Get<GameObject>(step, "_light");
+        var dial = Kit.Get<RectTransform>(step, "_timeShow");
 
-        Player.Tap(Kit.At(CakeKit.F<Button>(step, "_coverButton")));
-        Assert.True(CakeKit.F<GameObject>(step, "_coverButtonView").activeSelf);
-        Player.Tap(Kit.At(CakeKit.F<Button>(step, "_timeButton")));
+        Player.Tap(Kit.At(Kit.Get<Button>(step, "_coverButton")));
+        Assert.True(Kit.Get<GameObject>(step, "_coverButtonView").activeSelf);
+        Player.Tap(Kit.At(Kit.Get<Button>(step, "_timeButton")));
         Player.Run(1.5f);
         Assert.False(light.activeSelf);
-        Player.Tap(Kit.At(CakeKit.F<Button>(step, "_temperatureButton")));
+        Player.Tap(Kit.At(Kit.Get<Button>(step, "_temperatureButton")));
         Assert.True(Player.RunUntil(() => light.activeSelf, 2));
         float start = Player.Time;
 
@@ -176,12 +176,12 @@ public class CakeTests : GameTest
     public void ALayerIsCreamedOnlyOnceEightyPercentIsPaintedThenTheNextMouldComes()
     {
         var step = CakeKit.Step<CakeMakeStep8>(7, CakeKit.CreamSetUp);
-        var cake = CakeKit.F<List<UGUIDrag>>(step, "_dragCakes")[0];
-        var layer = CakeKit.F<List<RenderTexturePainter>>(step, "_paintCanvas")[0];
-        var done = CakeKit.F<List<DynamicAsset>>(step, "_paintFinishs")[0];
-        var spoon = CakeKit.F<UGUIDrag>(step, "_spoonForCream");
+        var cake = Kit.Get<List<UGUIDrag>>(step, "_dragCakes")[0];
+        var layer = Kit.Get<List<RenderTexturePainter>>(step, "_paintCanvas")[0];
+        var done = Kit.Get<List<DynamicAsset>>(step, "_paintFinishs")[0];
+        var spoon = Kit.Get<UGUIDrag>(step, "_spoonForCream");
         Player.Run(1.2f);
-        Player.Drag(Kit.At(cake), Kit.At(CakeKit.F<List<GameObject>>(step, "_triggers")[0]));
+        Player.Drag(Kit.At(cake), Kit.At(Kit.Get<List<GameObject>>(step, "_triggers")[0]));
         Player.Run(1.2f);
         Player.Tap(Kit.At(spoon));
         Player.Run(1.5f);
@@ -202,7 +202,7 @@ public class CakeTests : GameTest
         Assert.True(done.gameObject.activeSelf);
         Assert.False(layer.transform.parent.gameObject.activeSelf);
         Player.Run(1.6f);
-        Assert.Equal(new Vector3(195, 250, 0), CakeKit.F<List<RectTransform>>(step, "_moulds")[1].localPosition);
+        Assert.Equal(new Vector3(195, 250, 0), Kit.Get<List<RectTransform>>(step, "_moulds")[1].localPosition);
         Assert.DoesNotContain(Player.Logs, l => l.StartsWith("Exception"));
     }
 }
@@ -212,19 +212,6 @@ public class CakeTests : GameTest
 /// </summary>
 static class CakeKit
 {
-    /// <summary>A serialized field of an object (along its type chain).</summary>
-    public static T F<T>(object o, string name)
-    {
-        for (var t = o.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(name, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (f != null)
-            {
-                return (T)f.GetValue(o);
-            }
-        }
-        throw new ArgumentException(name);
-    }
 
     public static List<Vector3> Pulse()
     {
@@ -239,7 +226,7 @@ static class CakeKit
         Kit.RegisterView<CakeMakeView>(v => View(v, locked), ("_steps", 0));
         Player.Build(() => Player.SetField(Kit.Canvas().gameObject.AddComponent<CakeMakeScene>(), "start", true));
         Player.Frame();
-        return F<List<BaseStep>>(ViewManager.Instance.GetView<CakeMakeView>(), "_steps");
+        return Kit.Get<List<BaseStep>>(ViewManager.Instance.GetView<CakeMakeView>(), "_steps");
     }
 
     /// <summary>One step alone under the canvas (hidden, as in the view), then begun as the view begins it.</summary>
@@ -327,17 +314,17 @@ static class CakeKit
         });
         Kit.RegisterView<ProgressWidget>(w => Prepare(w));
         Kit.RegisterView<MiniStoreWidget>();
-        Kit.RegisterView<TipsWidget>(w => Kit.Node("StartOver", F<Transform>(w, "_tips")));
-        Kit.RegisterView<EatWidget>(w => F<List<Button>>(w, "_games")[0].name = "Cake");
+        Kit.RegisterView<TipsWidget>(w => Kit.Node("StartOver", Kit.Get<Transform>(w, "_tips")));
+        Kit.RegisterView<EatWidget>(w => Kit.Get<List<Button>>(w, "_games")[0].name = "Cake");
     }
 
     static void View(CakeMakeView view, bool locked)
     {
         view.start = true;
-        F<LockedObj>(view, "_locked").gameObject.AddComponent<Button>();
+        Kit.Get<LockedObj>(view, "_locked").gameObject.AddComponent<Button>();
         if (locked)
         {
-            var lockedObj = F<LockedObj>(view, "_locked");
+            var lockedObj = Kit.Get<LockedObj>(view, "_locked");
             Player.SetField(lockedObj, "unlockContent", LockModel.UnlockContent.UnlockFood);
             Player.SetField(lockedObj, "unlockType", LockModel.UnLockType.UnLockIap);
             Player.SetField(lockedObj, "unlockTime", LockModel.UnLockTime.UnLockOnce);
@@ -361,15 +348,15 @@ static class CakeKit
         }
         // Step 1: milk and salt are tapped; the spoon is tapped, then dragged onto the bowl's trigger.
         var step1 = steps[0];
-        F<RectTransform>(step1, "_milk").gameObject.AddComponent<Button>();
-        var spoon = F<UGUIDrag>(step1, "_spoonForBakingPowder");
+        Kit.Get<RectTransform>(step1, "_milk").gameObject.AddComponent<Button>();
+        var spoon = Kit.Get<UGUIDrag>(step1, "_spoonForBakingPowder");
         spoon.gameObject.AddComponent<Button>();
         spoon.gameObject.AddComponent<DragTrigger>();
-        var powder = F<RectTransform>(step1, "_spoonBakingPowder");
+        var powder = Kit.Get<RectTransform>(step1, "_spoonBakingPowder");
         powder.SetParent(spoon.transform, false);
         powder.gameObject.AddComponent<AlphaAnimation>().alphaList = new List<float> { 1, 0 };
-        Trigger(Kit.Node("bowl", F<RectTransform>(step1, "_bowlParent")), "trigger_Bowl", 0, 0, 300, 200);
-        F<RectTransform>(steps[1], "_butterParent").gameObject.AddComponent<Button>();
+        Trigger(Kit.Node("bowl", Kit.Get<RectTransform>(step1, "_bowlParent")), "trigger_Bowl", 0, 0, 300, 200);
+        Kit.Get<RectTransform>(steps[1], "_butterParent").gameObject.AddComponent<Button>();
         foreach (var step in steps)
         {
             Prepare(step, "_milk", "_salt");
@@ -381,25 +368,25 @@ static class CakeKit
     /// <summary>Step 8: moulds carry the cake layers, stand slots and triggers match, each layer paints under its own trigger.</summary>
     public static void CreamSetUp(CakeMakeStep8 s)
     {
-        var stand = F<RectTransform>(s, "_cakeStand");
-        var spoon = F<UGUIDrag>(s, "_spoonForCream");
+        var stand = Kit.Get<RectTransform>(s, "_cakeStand");
+        var spoon = Kit.Get<UGUIDrag>(s, "_spoonForCream");
         spoon.gameObject.AddComponent<Button>();
         spoon.gameObject.AddComponent<DragTrigger>();
-        F<RectTransform>(s, "_spoonCream").SetParent(spoon.transform, false);
+        Kit.Get<RectTransform>(s, "_spoonCream").SetParent(spoon.transform, false);
         var pen = new Texture2D(128, 128);
         for (int i = 0; i < 3; i++)
         {
             float y = -80 + 70 * i;
-            var cake = F<List<UGUIDrag>>(s, "_dragCakes")[i];
-            cake.transform.SetParent(F<List<RectTransform>>(s, "_moulds")[i], false);
+            var cake = Kit.Get<List<UGUIDrag>>(s, "_dragCakes")[i];
+            cake.transform.SetParent(Kit.Get<List<RectTransform>>(s, "_moulds")[i], false);
             cake.gameObject.AddComponent<DragTrigger>();
-            F<List<RectTransform>>(s, "_standCakes")[i].SetParent(stand, false);
-            F<List<RectTransform>>(s, "_standCakes")[i].localPosition = new Vector3(0, y, 0);
-            Trigger(F<List<GameObject>>(s, "_triggers")[i], "trigger_" + i, -25, -49 + y, 300, 100);
-            Layer(F<List<RenderTexturePainter>>(s, "_paintCanvas")[i], stand, y, pen);
-            F<List<DynamicAsset>>(s, "_paintFinishs")[i].gameObject.SetActive(false);
+            Kit.Get<List<RectTransform>>(s, "_standCakes")[i].SetParent(stand, false);
+            Kit.Get<List<RectTransform>>(s, "_standCakes")[i].localPosition = new Vector3(0, y, 0);
+            Trigger(Kit.Get<List<GameObject>>(s, "_triggers")[i], "trigger_" + i, -25, -49 + y, 300, 100);
+            Layer(Kit.Get<List<RenderTexturePainter>>(s, "_paintCanvas")[i], stand, y, pen);
+            Kit.Get<List<DynamicAsset>>(s, "_paintFinishs")[i].gameObject.SetActive(false);
         }
-        Layer(F<RenderTexturePainter>(s, "_cakePaintCanvas"), stand, 0, pen);
+        Layer(Kit.Get<RenderTexturePainter>(s, "_cakePaintCanvas"), stand, 0, pen);
     }
 
     static void Layer(RenderTexturePainter painter, RectTransform stand, float y, Texture2D pen)

@@ -26,22 +26,22 @@ public class CookieTests : GameTest
         int finished = -1;
         Messenger.AddListener<int>("GameFinishStep", n => finished = n);
 
-        var flourSpoon = F<UGUIDrag>(step, "_spoonForFlour");
+        var flourSpoon = Kit.Get<UGUIDrag>(step, "_spoonForFlour");
         Assert.True(Player.RunUntil(() => flourSpoon.GetComponent<Button>().enabled, 5));
         Player.Click(flourSpoon.GetComponent<Button>());
         Player.Run(0.6f);
         Player.Drag(Kit.At(flourSpoon), Kit.At(Kit.Find("trigger_griddle")));
-        var sifter = F<RectTransform>(step, "_griddle").GetComponent<Button>();
+        var sifter = Kit.Get<RectTransform>(step, "_griddle").GetComponent<Button>();
         Assert.True(Player.RunUntil(() => sifter.enabled, 3));
         Player.Click(sifter);
 
-        var powderSpoon = F<UGUIDrag>(step, "_spoonForBakingPowder");
+        var powderSpoon = Kit.Get<UGUIDrag>(step, "_spoonForBakingPowder");
         Assert.True(Player.RunUntil(() => powderSpoon.GetComponent<Button>().enabled, 5));
         Player.Click(powderSpoon.GetComponent<Button>());
         Player.Run(0.6f);
         Player.Drag(Kit.At(powderSpoon), Kit.At(Kit.Find("trigger_BakingPowder")));
 
-        var blender = F<UGUIDrag>(step, "_blenderHand");
+        var blender = Kit.Get<UGUIDrag>(step, "_blenderHand");
         Assert.True(Player.RunUntil(() => blender.canDrag, 5));
         Stir(blender, Kit.At(Kit.Find("trigger_Bowl")), () => blender.canDrag);
         Assert.True(Player.RunUntil(() => finished == 0, 5));
@@ -49,7 +49,7 @@ public class CookieTests : GameTest
         Assert.False(step.gameObject.activeSelf);
         Assert.True(_steps[1].gameObject.activeSelf);
         Assert.Equal(1, Singleton<GameModel>.Instance.CurrentStep);
-        var milk = F<RectTransform>(_steps[1], "_milk").GetComponent<Button>();
+        var milk = Kit.Get<RectTransform>(_steps[1], "_milk").GetComponent<Button>();
         Assert.True(Player.RunUntil(() => milk.enabled, 5));
         NoExceptions();
     }
@@ -62,7 +62,7 @@ public class CookieTests : GameTest
 
         PickFlavour("5");
         Assert.Equal(CookieChooseMaterials.Vanilla, Singleton<GameModel>.Instance.ChooseFood);
-        var vanilla = F<Button>(_steps[2], "_vanilla");
+        var vanilla = Kit.Get<Button>(_steps[2], "_vanilla");
         Assert.True(Player.RunUntil(() => vanilla.enabled, 3));
         Player.Click(vanilla);
 
@@ -76,7 +76,7 @@ public class CookieTests : GameTest
     {
         OpenScene(false, CookieChooseMaterials.Vanilla);
         Finish(2);
-        var blender = F<UGUIDrag>(_steps[3], "_blenderHand");
+        var blender = Kit.Get<UGUIDrag>(_steps[3], "_blenderHand");
         Assert.True(Player.RunUntil(() => blender.canDrag, 3));
 
         Player.Drag(Kit.At(blender), Kit.At(Kit.Find("trigger_bowl")));   // picks it: it drops into the bowl
@@ -95,7 +95,7 @@ public class CookieTests : GameTest
         Finish(1);
 
         PickFlavour("5");
-        var vanilla = F<Button>(_steps[2], "_vanilla");
+        var vanilla = Kit.Get<Button>(_steps[2], "_vanilla");
         Assert.True(Player.RunUntil(() => vanilla.enabled, 3));
         Assert.True(vanilla.gameObject.activeSelf);
     }
@@ -106,11 +106,11 @@ public class CookieTests : GameTest
         OpenScene(false);
         Finish(4);
 
-        var heart = F<Button>(_steps[5], "_heart");
+        var heart = Kit.Get<Button>(_steps[5], "_heart");
         Assert.True(Player.RunUntil(() => heart.enabled, 3));
         Player.Tap(Kit.At(heart));
         Assert.Equal(CookieChooseForm.heart, Singleton<GameModel>.Instance.ChooseForm);
-        Assert.True(Player.Click(F<Button>(_steps[5], "_nextButton")));
+        Assert.True(Player.Click(Kit.Get<Button>(_steps[5], "_nextButton")));
 
         Assert.True(Player.RunUntil(() => _steps[6].gameObject.activeSelf, 3));
         NoExceptions();
@@ -122,12 +122,12 @@ public class CookieTests : GameTest
         OpenScene(false, CookieChooseMaterials.Vanilla, CookieChooseForm.heart);
         var step = _steps[8];
         Finish(7);
-        Assert.True(Player.RunUntil(() => F<Image>(step, "_dragImage").raycastTarget, 8));
+        Assert.True(Player.RunUntil(() => Kit.Get<Image>(step, "_dragImage").raycastTarget, 8));
 
-        var pen = F<RectTransform>(step, "grid").Find("11").GetComponent<CookieMakeFrostingPen>();
-        Player.Click(F<DynamicAsset>(pen, "_clickItem").GetComponent<Button>());
+        var pen = Kit.Get<RectTransform>(step, "grid").Find("11").GetComponent<CookieMakeFrostingPen>();
+        Player.Click(Kit.Get<DynamicAsset>(pen, "_clickItem").GetComponent<Button>());
         Player.Run(1);
-        var painter = F<List<RenderTexturePainter>>(step, "_paints")[1];
+        var painter = Kit.Get<List<RenderTexturePainter>>(step, "_paints")[1];
         Vector2 centre = Kit.At(painter);
         Player.MouseDown(Kit.At(pen._dragItem));
         Player.Frame();
@@ -144,9 +144,9 @@ public class CookieTests : GameTest
 
         Assert.True(Singleton<GameModel>.Instance.Progress >= 0.85f);
         Assert.False(painter.gameObject.activeSelf);
-        Assert.True(F<List<DynamicAsset>>(step, "_paintFinishs")[1].gameObject.activeSelf);
-        Assert.True(F<Button>(step, "_nextButton").gameObject.activeSelf);
-        Assert.True(F<DynamicAsset>(pen, "_clickItem").gameObject.activeSelf);
+        Assert.True(Kit.Get<List<DynamicAsset>>(step, "_paintFinishs")[1].gameObject.activeSelf);
+        Assert.True(Kit.Get<Button>(step, "_nextButton").gameObject.activeSelf);
+        Assert.True(Kit.Get<DynamicAsset>(pen, "_clickItem").gameObject.activeSelf);
         NoExceptions();
     }
 
@@ -157,7 +157,7 @@ public class CookieTests : GameTest
         Singleton<GameModel>.Instance.Game = GameType.Cookie;   // as the menu left it
         Finish(8);
 
-        var next = F<Button>(_steps[9], "_nextButton");
+        var next = Kit.Get<Button>(_steps[9], "_nextButton");
         Assert.True(Player.RunUntil(() => next.gameObject.activeSelf, 3));
         Player.Click(next);
 
@@ -227,13 +227,13 @@ public class CookieTests : GameTest
         Widget<ProgressWidget>();
         Widget<DecWidget>(w =>
         {
-            var item = F<DecFoodItem>(w, "_itemTemplate");
+            var item = Kit.Get<DecFoodItem>(w, "_itemTemplate");
             item.transform.SetParent(T(w, "_content"), false);
             Need<Button>(item);
         });
         Widget<EatWidget>(w =>
         {
-            var dish = F<List<Button>>(w, "_games")[0];
+            var dish = Kit.Get<List<Button>>(w, "_games")[0];
             dish.name = "Cookie";
             Need<PaintCompleteChecker>(Kit.Node<RenderTexturePainter>("dish", dish.transform));
         }, ("_games", 1));
@@ -245,7 +245,7 @@ public class CookieTests : GameTest
         });
         Player.Build(() => Player.SetField(Kit.Canvas().gameObject.AddComponent<CookieMakeScene>(), "start", true));
         Player.Frame();
-        _steps = F<List<BaseStep>>(ViewManager.Instance.GetView<CookieMakeView>(), "_steps");
+        _steps = Kit.Get<List<BaseStep>>(ViewManager.Instance.GetView<CookieMakeView>(), "_steps");
     }
 
     static List<BaseStep> BuildSteps(CookieMakeView view)
@@ -290,7 +290,7 @@ public class CookieTests : GameTest
         {
             Need<Button>(T(s1, name));
         }
-        var fill = F<ImageFillAnimation>(s1, "_bowelFlour");
+        var fill = Kit.Get<ImageFillAnimation>(s1, "_bowelFlour");
         fill.isAutoPlay = true;
         fill.fillValue = new List<float> { 0, 1 };
         fill.gameObject.SetActive(false);
@@ -313,13 +313,13 @@ public class CookieTests : GameTest
         var row = Kit.Node("row", Kit.Node("tray", s9.transform).transform).transform;
         T(s9, "parent").SetParent(row, false);
         T(s9, "grid").SetParent(row, false);
-        foreach (var painter in F<List<RenderTexturePainter>>(s9, "_paints"))
+        foreach (var painter in Kit.Get<List<RenderTexturePainter>>(s9, "_paints"))
         {
             Need<PaintCompleteChecker>(painter);
             ((RectTransform)painter.transform).sizeDelta = new Vector2(128, 128);
             painter.gameObject.SetActive(false);
         }
-        var pen = F<CookieMakeFrostingPen>(s9, "_frostingPenItem");
+        var pen = Kit.Get<CookieMakeFrostingPen>(s9, "_frostingPenItem");
         Need<UGUIDrag>(pen._dragItem);
         Need<Button>(T(pen, "_clickItem"));
         pen.gameObject.SetActive(false);
@@ -385,17 +385,8 @@ public class CookieTests : GameTest
 
     static Transform T(object o, string field)
     {
-        object value = F<object>(o, field);
+        object value = Kit.Get<object>(o, field);
         return value is GameObject go ? go.transform : ((Component)value).transform;
     }
 
-    static V F<V>(object o, string field)
-    {
-        for (var type = o.GetType(); type != null; type = type.BaseType)
-        {
-            var f = type.GetField(field, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (f != null) return (V)f.GetValue(o);
-        }
-        throw new MissingFieldException(o.GetType().Name, field);
-    }
 }

@@ -14,12 +14,12 @@ public class CornTests : GameTest
     public void CornRecipeRunsFromTheChoiceToTheEatWidget()
     {
         var view = CornPrefabs.OpenScene();
-        var s = CornPrefabs.F<List<BaseStep>>(view, "_steps");
+        var s = Kit.Get<List<BaseStep>>(view, "_steps");
 
         // Step 1: eight corns come in and land in the grid; a locked one keeps its overlay on top.
-        var grid = CornPrefabs.F<RectTransform>(s[0], "grid");
+        var grid = Kit.Get<RectTransform>(s[0], "grid");
         Assert.True(Player.RunUntil(() => grid.childCount == 8, 10));
-        var next = CornPrefabs.F<Button>(s[0], "_nextButton");
+        var next = Kit.Get<Button>(s[0], "_nextButton");
         Player.Tap(Kit.At(grid.Find("2")));
         Player.Run(0.5f);
         Assert.False(next.gameObject.activeSelf);
@@ -35,7 +35,7 @@ public class CornTests : GameTest
         Assert.False(s[0].gameObject.activeSelf);
 
         // Step 2: four taps push the cob onto the skewer.
-        var maize = CornPrefabs.F<DynamicAsset>(s[1], "_maize");
+        var maize = Kit.Get<DynamicAsset>(s[1], "_maize");
         Assert.Equal("CCATS1073/UI/corn/2-3/3.png", maize.url);
         for (int i = 0; i < 4; i++)
         {
@@ -46,9 +46,9 @@ public class CornTests : GameTest
 
         // Step 3: lid, lighter, flames; the step stays up under the roasting.
         Player.Run(2);
-        Assert.True(Player.Click(CornPrefabs.F<Button>(s[2], "_grillButton")));
+        Assert.True(Player.Click(Kit.Get<Button>(s[2], "_grillButton")));
         Player.Run(2);
-        Assert.True(Player.Click(CornPrefabs.F<Button>(s[2], "_igniterButton")));
+        Assert.True(Player.Click(Kit.Get<Button>(s[2], "_igniterButton")));
         Assert.True(Player.RunUntil(() => s[3].gameObject.activeSelf, 5));
         Assert.True(s[2].gameObject.activeSelf);
 
@@ -57,14 +57,14 @@ public class CornTests : GameTest
         Messenger.AddListener(CornMakeModel.MOVE_GRIDIRON, () => moves++);
         Assert.True(Player.RunUntil(() => moves == 1, 20));
         Player.Run(1);
-        Assert.Equal(new Vector3(-959, -193, 0), CornPrefabs.F<RectTransform>(s[2], "_gridiron").localPosition);
+        Assert.Equal(new Vector3(-959, -193, 0), Kit.Get<RectTransform>(s[2], "_gridiron").localPosition);
         Assert.True(Player.RunUntil(() => s[4].gameObject.activeSelf, 3));
         Assert.False(s[2].gameObject.activeSelf);
         Assert.False(s[3].gameObject.activeSelf);
 
         // Step 5: the mayonnaise brush paints under its tip; past 80% the Next button shows.
-        var next5 = CornPrefabs.F<Button>(s[4], "_nextButton");
-        var brush = CornPrefabs.F<UGUIDrag>(s[4], "_brush");
+        var next5 = Kit.Get<Button>(s[4], "_nextButton");
+        var brush = Kit.Get<UGUIDrag>(s[4], "_brush");
         Player.Run(2.5f);
         Player.MouseDown(Kit.At(brush));
         Player.Frame();
@@ -76,22 +76,22 @@ public class CornTests : GameTest
         Player.Run(2);
 
         // The three bowls are shaken over the plate, then the lemon is squeezed.
-        var plate = Kit.At(CornPrefabs.F<GameObject>(s[4], "_triggerPlate"));
+        var plate = Kit.At(Kit.Get<GameObject>(s[4], "_triggerPlate"));
         foreach (var bowl in new[] { "_bowelCaraway", "_bowelCheese", "_bowlPepper" })
         {
-            var drag = CornPrefabs.F<RectTransform>(s[4], bowl).GetComponent<UGUIDrag>();
+            var drag = Kit.Get<RectTransform>(s[4], bowl).GetComponent<UGUIDrag>();
             Assert.True(drag.enabled);
             Player.Drag(Kit.At(drag), plate);
             Player.Run(3.5f);
         }
-        var lemon = CornPrefabs.F<Button>(s[4], "_lemonButton");
+        var lemon = Kit.Get<Button>(s[4], "_lemonButton");
         Assert.True(Player.RunUntil(() => lemon.enabled, 5));
         Player.Click(lemon);
         Assert.True(Player.RunUntil(() => s[5].gameObject.activeSelf, 12));
 
         // Step 6: Next takes the photo; after the last step the eat widget opens.
         Player.Run(0.5f);
-        Assert.True(Player.Click(CornPrefabs.F<Button>(s[5], "_nextButton")));
+        Assert.True(Player.Click(Kit.Get<Button>(s[5], "_nextButton")));
         Assert.True(Player.RunUntil(() => WidgetManager.GetWidget("EatWidget") != null, 3));
         Assert.NotNull(Singleton<GameModel>.Instance.Picture);
         Assert.True(WidgetManager.GetWidget("EatWidget").gameObject.activeSelf);
@@ -115,19 +115,6 @@ public static class CornPrefabs
         }
     }
 
-    /// <summary>A field of o by name, along its type chain.</summary>
-    public static T F<T>(object o, string name)
-    {
-        for (var t = o.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                return (T)f.GetValue(o);
-            }
-        }
-        throw new ArgumentException(name);
-    }
 
     /// <summary>Moves the held pointer along the points in small steps, a frame each.</summary>
     public static void Stroke(params Vector2[] points)
@@ -216,9 +203,9 @@ public static class CornPrefabs
             Step(t, 5, typeof(CornMakeStep6), s => Player.SetField(s, "_takePhoto", Kit.Wire(s.gameObject.AddComponent<TakePhotoSetting>()))),
         };
         Player.SetField(v, "_steps", steps);
-        Kit.Node("fire", F<RectTransform>(steps[2], "_lighter"));
-        F<GameObject>(steps[3], "_fireEffect").AddComponent<Particle2DSystem>();
-        Frames(F<FrameAnimation>(steps[4], "_lemonAnimation"));
+        Kit.Node("fire", Kit.Get<RectTransform>(steps[2], "_lighter"));
+        Kit.Get<GameObject>(steps[3], "_fireEffect").AddComponent<Particle2DSystem>();
+        Frames(Kit.Get<FrameAnimation>(steps[4], "_lemonAnimation"));
         foreach (var drag in v.GetComponentsInChildren<UGUIDrag>(true))
         {
             drag.dragingParentNode = null;
@@ -232,14 +219,14 @@ public static class CornPrefabs
         Player.RegisterPrefab("UIPrefab/Others/Finger", () =>
         {
             var finger = Kit.Wire(Kit.Node<FingerView>("Finger"));
-            Frames(F<FrameAnimation>(finger, "_animation"));
+            Frames(Kit.Get<FrameAnimation>(finger, "_animation"));
             foreach (var g in finger.GetComponentsInChildren<Graphic>(true))
             {
                 g.raycastTarget = false;
             }
             return finger.gameObject;
         });
-        Kit.RegisterView<EatWidget>(w => F<List<Button>>(w, "_games")[0].name = "Corn");
+        Kit.RegisterView<EatWidget>(w => Kit.Get<List<Button>>(w, "_games")[0].name = "Corn");
         Kit.RegisterView<CornMakeView>(ViewPrefab, ("_steps", 0));
         Singleton<GameModel>.Instance.Game = GameType.Corn;
         Player.Build(() =>

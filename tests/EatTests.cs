@@ -57,11 +57,11 @@ public class EatTests : GameTest
     public void BitesShowEatAgainOnceTheDishThresholdIsPassedAndNotBefore(GameType dish, float threshold)
     {
         var eat = OpenEatWidget(dish);
-        Player.Click(Field<Button>(eat, "_eatButton"));
+        Player.Click(Kit.Get<Button>(eat, "_eatButton"));
         Player.Run(0.6f);
         var dishButton = Kit.Find(dish.ToString());
         var checker = dishButton.GetComponentInChildren<PaintCompleteChecker>();
-        var eatAgain = Field<Button>(eat, "_eatAgain").gameObject;
+        var eatAgain = Kit.Get<Button>(eat, "_eatAgain").gameObject;
         Assert.False(eatAgain.activeSelf);
 
         // The check runs on pointer-up, before the click takes that tap's bite.
@@ -74,7 +74,7 @@ public class EatTests : GameTest
         }
 
         Assert.True(eatAgain.activeSelf);
-        Assert.True(Field<Button>(eat, "_nextButton").gameObject.activeSelf);
+        Assert.True(Kit.Get<Button>(eat, "_nextButton").gameObject.activeSelf);
         Assert.True(before >= threshold);
         Assert.InRange(last, threshold - 0.05f, threshold - 0.0001f);
         Assert.DoesNotContain(Player.Logs, l => l.StartsWith("Exception"));
@@ -93,29 +93,29 @@ public class EatTests : GameTest
         PlayerPrefs.SetString("photo_info", string.Join(",", files));
         Singleton<GameModel>.Instance.PathInit();
         var eat = OpenEatWidget(GameType.Cake);
-        var npcParent = Field<RectTransform>(eat, "_npcParent");
-        var close = Field<Button>(eat, "_photoCloseButton");
+        var npcParent = Kit.Get<RectTransform>(eat, "_npcParent");
+        var close = Kit.Get<Button>(eat, "_photoCloseButton");
 
-        Player.Click(Field<Button>(eat, "_serveButton"));
-        Assert.True(Player.RunUntil(() => Field<GameObject>(eat, "_photoObj").activeSelf && close.enabled, 10));
+        Player.Click(Kit.Get<Button>(eat, "_serveButton"));
+        Assert.True(Player.RunUntil(() => Kit.Get<GameObject>(eat, "_photoObj").activeSelf && close.enabled, 10));
 
         var first = npcParent.GetComponentInChildren<Armature>();
-        var head = Field<RawImage>(first.GetComponent<CharecterHead>(), "head");
+        var head = Kit.Get<RawImage>(first.GetComponent<CharecterHead>(), "head");
         int index = System.Array.IndexOf(Npcs, first.name.Substring("SOLTEVAN1073/NPC/".Length));
         Assert.True(head.gameObject.activeSelf);
-        Assert.All(Field<List<GameObject>>(first.GetComponent<CharecterHead>(), "headList"), h => Assert.False(h.activeSelf));
+        Assert.All(Kit.Get<List<GameObject>>(first.GetComponent<CharecterHead>(), "headList"), h => Assert.False(h.activeSelf));
         Assert.Equal(10 + index, head.texture.width);
-        Assert.True(Field<RectTransform>(eat, "_zhanParent").childCount > 0);
+        Assert.True(Kit.Get<RectTransform>(eat, "_zhanParent").childCount > 0);
 
         Player.Click(close);
         Assert.True(Player.RunUntil(() => !first && npcParent.GetComponentInChildren<Armature>() != null, 10));
 
-        Player.Click(Field<Button>(eat, "_homeButton"));
+        Player.Click(Kit.Get<Button>(eat, "_homeButton"));
         Player.Frame();
         var tipsWidget = Object.FindObjectOfType<TipsWidget>();
-        Assert.True(Field<Transform>(tipsWidget, "_tips").Find("StartOver").gameObject.activeSelf);
-        Assert.False(Field<Transform>(tipsWidget, "_tips").Find("Exit").gameObject.activeSelf);
-        Player.Click(Field<Button>(tipsWidget, "_yesButton"));
+        Assert.True(Kit.Get<Transform>(tipsWidget, "_tips").Find("StartOver").gameObject.activeSelf);
+        Assert.False(Kit.Get<Transform>(tipsWidget, "_tips").Find("Exit").gameObject.activeSelf);
+        Player.Click(Kit.Get<Button>(tipsWidget, "_yesButton"));
         Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == "NPC", 5));
         Assert.Null(Singleton<GameModel>.Instance.Picture);
         Assert.DoesNotContain(Player.Logs, l => l.StartsWith("Exception"));
@@ -126,7 +126,7 @@ public class EatTests : GameTest
     {
         var eat = OpenEatWidget(GameType.Rice);
 
-        Player.Click(Field<Button>(eat, "_nextButton"));
+        Player.Click(Kit.Get<Button>(eat, "_nextButton"));
         Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == "FoodChoose", 5));
 
         Assert.Null(Singleton<GameModel>.Instance.Picture);
@@ -161,12 +161,12 @@ public class EatTests : GameTest
         Player.RegisterScene("FoodChoose", () => Kit.Node("menuRoot"));
         Kit.RegisterView<TipsWidget>(t =>
         {
-            Kit.Node("StartOver", Field<Transform>(t, "_tips"));
-            Kit.Node("Exit", Field<Transform>(t, "_tips"));
+            Kit.Node("StartOver", Kit.Get<Transform>(t, "_tips"));
+            Kit.Node("Exit", Kit.Get<Transform>(t, "_tips"));
         });
         Kit.RegisterView<EatWidget>(w =>
         {
-            var games = Field<List<Button>>(w, "_games");
+            var games = Kit.Get<List<Button>>(w, "_games");
             for (int i = 0; i < games.Count; i++)
             {
                 games[i].name = ((GameType)(i + 1)).ToString();
@@ -177,13 +177,13 @@ public class EatTests : GameTest
                 painter.gameObject.AddComponent<Canvas>();
                 Kit.Node<Canvas>("top", games[i].transform);
             }
-            var number = Field<GameObject>(w, "_number");
+            var number = Kit.Get<GameObject>(w, "_number");
             number.AddComponent<DynamicAsset>();
             number.AddComponent<FrameAnimation>().SpriteUrl = new List<string> { "n0", "n1", "n2", "n3", "n4" };
-            Field<RectTransform>(w, "_lightParent").SetParent(Field<GameObject>(w, "_photoObj").transform, false);
+            Kit.Get<RectTransform>(w, "_lightParent").SetParent(Kit.Get<GameObject>(w, "_photoObj").transform, false);
             foreach (var hidden in new[] { "_eatAgain", "_photoObj", "_eatEffect", "_zhanObj" })
             {
-                var o = Field<object>(w, hidden);
+                var o = Kit.Get<object>(w, hidden);
                 (o as GameObject ?? ((Component)o).gameObject).SetActive(false);
             }
         }, ("_games", 5), ("_lights", 2), ("_painter", 1), ("_checker", 1));
@@ -200,16 +200,4 @@ public class EatTests : GameTest
         }
     }
 
-    static T Field<T>(object target, string name)
-    {
-        for (var type = target.GetType(); type != null; type = type.BaseType)
-        {
-            var f = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                return (T)f.GetValue(target);
-            }
-        }
-        return default(T);
-    }
 }

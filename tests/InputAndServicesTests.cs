@@ -14,18 +14,6 @@ using Object = UnityEngine.Object;
 public class InputAndServicesTests : GameTest
 {
     // A serialized field of a game object, read as the inspector shows it.
-    static T F<T>(object o, string field)
-    {
-        for (var t = o.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (f != null)
-            {
-                return (T)f.GetValue(o);
-            }
-        }
-        return default(T);
-    }
 
     // The canvas under the view manager, with the hint finger's prefab (its images let the pointer through).
     static RectTransform Stage()
@@ -35,8 +23,8 @@ public class InputAndServicesTests : GameTest
         Player.RegisterPrefab("UIPrefab/Others/Finger", () =>
         {
             var finger = Kit.Wire(Kit.Node<FingerView>("Finger"));
-            F<FrameAnimation>(finger, "_animation").gameObject.AddComponent<DynamicAsset>();
-            F<FrameAnimation>(finger, "_animation").SpriteUrl = new List<string> { "CCATS1073/UI/finger.png" };
+            Kit.Get<FrameAnimation>(finger, "_animation").gameObject.AddComponent<DynamicAsset>();
+            Kit.Get<FrameAnimation>(finger, "_animation").SpriteUrl = new List<string> { "CCATS1073/UI/finger.png" };
             foreach (var image in finger.GetComponentsInChildren<Image>(true))
             {
                 image.raycastTarget = false;
@@ -70,7 +58,7 @@ public class InputAndServicesTests : GameTest
         Player.SetField(locked, "unlockTime", LockModel.UnLockTime.UnLockOnce);
         Player.SetField(locked, "lockedId", "corn");
         Player.SetField(locked, "autoLocked", true);
-        var fade = F<AlphaAnimation>(locked, "_lockedAnimation");
+        var fade = Kit.Get<AlphaAnimation>(locked, "_lockedAnimation");
         fade.alphaList = new List<float> { 1, 0 };
         fade.DurationTime = 0.3f;
         return locked;
@@ -107,15 +95,15 @@ public class InputAndServicesTests : GameTest
         Player.Build(() =>
         {
             step = Kit.Wire(Kit.Node<CakeMakeStep1>("CakeMakeStep1", Stage(), 0, 0, 1920, 1080));
-            spoon = F<UGUIDrag>(step, "_spoonForBakingPowder");
+            spoon = Kit.Get<UGUIDrag>(step, "_spoonForBakingPowder");
             spoon.dragingParentNode = null;
             spoon.gameObject.AddComponent<Button>();
             spoon.gameObject.AddComponent<DragTrigger>();
-            F<RectTransform>(step, "_milk").gameObject.AddComponent<Button>();
-            var powder = F<RectTransform>(step, "_spoonBakingPowder");
+            Kit.Get<RectTransform>(step, "_milk").gameObject.AddComponent<Button>();
+            var powder = Kit.Get<RectTransform>(step, "_spoonBakingPowder");
             powder.SetParent(spoon.transform, false);
             powder.gameObject.AddComponent<AlphaAnimation>().alphaList = new List<float> { 1, 0 };
-            bowl = Trigger("trigger_Bowl", F<RectTransform>(step, "_bowlParent"), 200, 200);
+            bowl = Trigger("trigger_Bowl", Kit.Get<RectTransform>(step, "_bowlParent"), 200, 200);
         });
         var heard = HearTriggers();
         Player.Frame();
@@ -134,8 +122,8 @@ public class InputAndServicesTests : GameTest
         Player.Drag(Kit.At(spoon), Kit.At(bowl));
         Assert.Equal(new[] { "True trigger_Bowl" }, heard);
         Assert.False(spoon.canDrag);
-        Assert.True(Player.RunUntil(() => F<RectTransform>(step, "_bakingPowder").localPosition.x == -550, 5));
-        Assert.True(F<RectTransform>(step, "_bowlBakingPowder").gameObject.activeSelf);
+        Assert.True(Player.RunUntil(() => Kit.Get<RectTransform>(step, "_bakingPowder").localPosition.x == -550, 5));
+        Assert.True(Kit.Get<RectTransform>(step, "_bowlBakingPowder").gameObject.activeSelf);
         Assert.Equal(rest, spoon.transform.localPosition);
         Clean();
     }
@@ -147,7 +135,7 @@ public class InputAndServicesTests : GameTest
         Kit.RegisterView<TakePhotoWidget>();
         Player.Build(() => Stage());
         var view = ViewManager.Instance.OpenView<CharacterView>();
-        var heads = F<Button[]>(view, "_headButton");
+        var heads = Kit.Get<Button[]>(view, "_headButton");
         for (int i = 0; i < heads.Length; i++)
         {
             heads[i].transform.localPosition = new Vector3(-600 + 400 * i, 300, 0);
@@ -212,18 +200,18 @@ public class InputAndServicesTests : GameTest
         Player.Build(() =>
         {
             step = Kit.Wire(Kit.Node<CornMakeStep5>("CornMakeStep5", Stage(), 0, 0, 1920, 1080));
-            brush = F<UGUIDrag>(step, "_brush");
+            brush = Kit.Get<UGUIDrag>(step, "_brush");
             brush.dragingParentNode = null;
             brush.transform.localPosition = new Vector3(300, 0, 0);
-            var area = (RectTransform)F<RenderTexturePainter>(step, "_paintCanvas").transform;
+            var area = (RectTransform)Kit.Get<RenderTexturePainter>(step, "_paintCanvas").transform;
             area.sizeDelta = new Vector2(400, 200);
             area.localPosition = new Vector3(0, -100, 0);
             checker = area.gameObject.AddComponent<PaintCompleteChecker>();
         });
-        var next = F<Button>(step, "_nextButton");
+        var next = Kit.Get<Button>(step, "_nextButton");
         Player.Frame();
         step.Begin();
-        Assert.True(Player.RunUntil(() => F<RectTransform>(step, "_bowlMeyo").localPosition.x == 17, 5));
+        Assert.True(Player.RunUntil(() => Kit.Get<RectTransform>(step, "_bowlMeyo").localPosition.x == 17, 5));
 
         // The paint lands 140 px under the brush; the cob's area spans x 760..1160, y 340..540 on screen.
         var tip = new Vector2(0, 140);
@@ -239,10 +227,10 @@ public class InputAndServicesTests : GameTest
         }
         Stroke(path.ToArray());
         Assert.True(checker.Progress >= 0.8f);
-        Assert.True(Player.RunUntil(() => F<RectTransform>(step, "_bowelCaraway").localPosition.x == -9, 3));
+        Assert.True(Player.RunUntil(() => Kit.Get<RectTransform>(step, "_bowelCaraway").localPosition.x == -9, 3));
         Assert.False(brush.gameObject.activeSelf);
         Assert.False(next.gameObject.activeSelf);
-        Assert.True(F<UGUIDrag>(step, "_carawayDrag").enabled);
+        Assert.True(Kit.Get<UGUIDrag>(step, "_carawayDrag").enabled);
         Clean();
     }
 
@@ -258,7 +246,7 @@ public class InputAndServicesTests : GameTest
         Player.Frame();
 
         string food = AppConfigs.Iapid_food;
-        Assert.True(Player.Click(F<Button>(store, "_allFoodButton")));
+        Assert.True(Player.Click(Kit.Get<Button>(store, "_allFoodButton")));
         Player.Run(0.5f);
         Assert.Contains(Player.Logs, l => l.Contains("purchase " + food) && l.Contains("not paid"));
         Assert.False(Singleton<LockModel>.Instance.isFoodUnlocked);
@@ -285,7 +273,7 @@ public class InputAndServicesTests : GameTest
         Player.Frame();
         Player.Tap(Kit.At(dish));
         var mini = Object.FindObjectOfType<MiniStoreWidget>();
-        var free = F<Button>(mini, "_getForFreeButton");
+        var free = Kit.Get<Button>(mini, "_getForFreeButton");
 
         Assert.True(Player.Click(free));
         Player.Run(0.5f);
@@ -321,7 +309,7 @@ public class InputAndServicesTests : GameTest
         Singleton<GameModel>.Instance.ChangeScene("NPC", "food1.0_character");
         Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == "NPC", 3));
         Assert.Contains(Player.Logs, l => l.Contains("ShowAd(2722)"));
-        Assert.False(F<GameObject>(SceneManger.Instance, "maskAndroid").activeSelf);
+        Assert.False(Kit.Get<GameObject>(SceneManger.Instance, "maskAndroid").activeSelf);
         Assert.Equal("food1.0_character", ModuleManager.Instance.Current);
         Clean();
     }

@@ -151,6 +151,28 @@ public static class Kit
         return made;
     }
 
+    /// <summary>
+    /// A field of an object by name, along its type chain (default when it has none); a GameObject or component
+    /// read as a Transform gives its transform.
+    /// </summary>
+    public static T Get<T>(object target, string field)
+    {
+        for (var type = target.GetType(); type != null; type = type.BaseType)
+        {
+            var f = type.GetField(field, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (f != null)
+            {
+                var value = f.GetValue(target);
+                if (typeof(T) == typeof(Transform) && value != null)
+                {
+                    value = value is GameObject go ? go.transform : ((Component)value).transform;
+                }
+                return (T)value;
+            }
+        }
+        return default(T);
+    }
+
     /// <summary>The active object of that name in the scene, or null.</summary>
     public static GameObject Find(string name)
     {

@@ -36,15 +36,15 @@ public class RiceTests : GameTest
         OpenRice();
         Play(0);
         Play(1);
-        var spatula = RiceKit.F<UGUIDrag>(steps[2], "_spatula");
+        var spatula = Kit.Get<UGUIDrag>(steps[2], "_spatula");
         Player.Run(2);
         Player.MouseDown(Kit.At(spatula));
         Player.Frame();
-        Player.MouseMove(Kit.At(RiceKit.F<Transform>(steps[2], "_trigger")));
+        Player.MouseMove(Kit.At(Kit.Get<Transform>(steps[2], "_trigger")));
         Player.Run(5);
         float early = Singleton<GameModel>.Instance.Progress;
         Assert.InRange(early, 0.2f, 0.99f);
-        Assert.Equal(early, RiceKit.F<Image>(WidgetManager.GetWidget<ProgressWidget>(), "_bar").fillAmount);
+        Assert.Equal(early, Kit.Get<Image>(WidgetManager.GetWidget<ProgressWidget>(), "_bar").fillAmount);
         Assert.Equal(2, Current);
 
         Assert.True(Player.RunUntil(() => Singleton<GameModel>.Instance.Progress >= 1, 30));
@@ -64,7 +64,7 @@ public class RiceTests : GameTest
         {
             Play(i);
         }
-        var lid = RiceKit.F<UGUIDrag>(steps[9], "_dragCover");
+        var lid = Kit.Get<UGUIDrag>(steps[9], "_dragCover");
         Player.Run(1);
         Player.Drag(Kit.At(lid), Kit.At(steps[9].transform.Find("trigger_Pan")));
         float covered = Player.Time;
@@ -93,7 +93,7 @@ public class RiceTests : GameTest
         Singleton<GameModel>.Instance.Game = GameType.Rice;
         Player.Build(() => Player.SetField(Kit.Canvas().gameObject.AddComponent<RiceMakeScene>(), "start", true));
         Player.Frame();
-        steps = RiceKit.F<List<BaseStep>>(ViewManager.Instance.GetView<RiceView>(), "_steps");
+        steps = Kit.Get<List<BaseStep>>(ViewManager.Instance.GetView<RiceView>(), "_steps");
     }
 
     // Plays step i by its own taps and drags until the next step begins (the last: until EatWidget opens).
@@ -112,18 +112,18 @@ public class RiceTests : GameTest
             case 7: Tap(s, "_fennel"); Tap(s, "_chili"); break;
             case 8:
                 Tap(s, "_soupButton");
-                Assert.True(Player.RunUntil(() => RiceKit.F<UGUIDrag>(s, "_spatula").GetComponent<Image>().raycastTarget, 20));
+                Assert.True(Player.RunUntil(() => Kit.Get<UGUIDrag>(s, "_spatula").GetComponent<Image>().raycastTarget, 20));
                 Hold(s, "_spatula", s.transform.Find("trigger_Pan"), i);
                 break;
             case 10: Tap(s, "_grinderButton"); Tap(s, "_grinderButton"); break;
             case 11: Tap(s, "_corianderButton"); break;
             case 12:
-                var spatula = RiceKit.F<UGUIDrag>(s, "_spatula");
+                var spatula = Kit.Get<UGUIDrag>(s, "_spatula");
                 for (int scoop = 0; scoop < 3; scoop++)
                 {
                     Player.Run(0.1f);
                     Assert.True(Player.RunUntil(() => spatula.enabled, 20));
-                    Player.Drag(Kit.At(spatula), Kit.At(RiceKit.F<Transform>(s, "_pan")));
+                    Player.Drag(Kit.At(spatula), Kit.At(Kit.Get<Transform>(s, "_pan")));
                 }
                 break;
             case 13:
@@ -137,7 +137,7 @@ public class RiceTests : GameTest
 
     static void Tap(BaseStep s, string field)
     {
-        var button = RiceKit.F<Transform>(s, field).GetComponent<Button>();
+        var button = Kit.Get<Transform>(s, field).GetComponent<Button>();
         Player.Run(0.1f);
         Assert.True(Player.RunUntil(() => button.enabled && button.gameObject.activeInHierarchy, 20), field + " never enabled");
         Player.Click(button);
@@ -146,7 +146,7 @@ public class RiceTests : GameTest
     // Drags the tool into the pan and holds it there until the step is over.
     void Hold(BaseStep s, string tool, Transform pan, int i)
     {
-        Player.MouseDown(Kit.At(RiceKit.F<Transform>(s, tool)));
+        Player.MouseDown(Kit.At(Kit.Get<Transform>(s, tool)));
         Player.Frame();
         Player.MouseMove(Kit.At(pan));
         Assert.True(Player.RunUntil(() => Current == i + 1, 60), "step " + (i + 1) + " did not finish");
@@ -160,19 +160,6 @@ public class RiceTests : GameTest
 /// </summary>
 static class RiceKit
 {
-    public static T F<T>(object o, string name)
-    {
-        for (var t = o.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                var v = f.GetValue(o);
-                return typeof(T) == typeof(Transform) && v != null ? (T)(object)(v is GameObject g ? g.transform : ((Component)v).transform) : (T)v;
-            }
-        }
-        return default;
-    }
 
     public static void Register()
     {
@@ -180,7 +167,7 @@ static class RiceKit
         {
             v.start = true;
             v.GetComponent<Image>().raycastTarget = false;
-            F<LockedObj>(v, "_locked").gameObject.AddComponent<Button>();
+            Kit.Get<LockedObj>(v, "_locked").gameObject.AddComponent<Button>();
             var list = new List<BaseStep>();
             for (int i = 0; i < 14; i++)
             {
@@ -200,7 +187,7 @@ static class RiceKit
         Kit.RegisterView<ProgressWidget>(w => Quiet(w.transform));
         Kit.RegisterView<EatWidget>(w =>
         {
-            var dish = F<List<Button>>(w, "_games")[0];
+            var dish = Kit.Get<List<Button>>(w, "_games")[0];
             dish.name = "Rice";
             Kit.Node<RenderTexturePainter>("painter", dish.transform).gameObject.AddComponent<PaintCompleteChecker>();
             Quiet(w.transform);
@@ -248,31 +235,31 @@ static class RiceKit
         switch (i)
         {
             case 0:
-                Kit.Node("plate", F<Transform>(s, "_desk"));
-                F<GameObject>(s, "_saltEffect").AddComponent<Particle2DSystem>();
+                Kit.Node("plate", Kit.Get<Transform>(s, "_desk"));
+                Kit.Get<GameObject>(s, "_saltEffect").AddComponent<Particle2DSystem>();
                 break;
             case 1:
-                F<Transform>(s, "_onion").SetParent(F<Transform>(s, "_oninPlate"), false);
+                Kit.Get<Transform>(s, "_onion").SetParent(Kit.Get<Transform>(s, "_oninPlate"), false);
                 break;
             case 2:
-                F<Transform>(s, "_panState").SetParent(Kit.Node("pan", s.transform).transform, false);
-                F<CircleCollider2D>(s, "_trigger").isTrigger = true;
-                F<CircleCollider2D>(s, "_trigger").radius = 120;
+                Kit.Get<Transform>(s, "_panState").SetParent(Kit.Node("pan", s.transform).transform, false);
+                Kit.Get<CircleCollider2D>(s, "_trigger").isTrigger = true;
+                Kit.Get<CircleCollider2D>(s, "_trigger").radius = 120;
                 break;
             case 8:
             case 9:
                 Kit.Node<BoxCollider2D>("trigger_Pan", s.transform).isTrigger = true;
                 break;
             case 12:
-                F<Transform>(s, "_pan").gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
-                Kit.Node("plate", F<Transform>(s, "_desk"));
+                Kit.Get<Transform>(s, "_pan").gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+                Kit.Node("plate", Kit.Get<Transform>(s, "_desk"));
                 break;
         }
     }
 
     static T Add<T>(BaseStep s, string field) where T : Component
     {
-        var t = F<Transform>(s, field);
+        var t = Kit.Get<Transform>(s, field);
         return t == null ? null : t.GetComponent<T>() ?? t.gameObject.AddComponent<T>();
     }
 

@@ -37,13 +37,13 @@ public class StartTests : GameTest
     {
         var login = StartObjects.Enter<LoginView>("GameStart");
 
-        Player.Click(StartObjects.Get<Button>(login, "_storeButton"));
+        Player.Click(Kit.Get<Button>(login, "_storeButton"));
         Player.Run(0.5f);
         Assert.True(WidgetManager.GetWidget("StoreWidget").gameObject.activeInHierarchy);
 
-        Player.Click(StartObjects.Get<Button>(login, "_playButton"));
+        Player.Click(Kit.Get<Button>(login, "_playButton"));
         Player.Run(0.5f);
-        Assert.True(StartObjects.Get<GameObject>(login, "_effect").GetComponent<Particle2DSystem>().isPlaying);
+        Assert.True(Kit.Get<GameObject>(login, "_effect").GetComponent<Particle2DSystem>().isPlaying);
         Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == "NPC", 3));
         Assert.True(Player.RunUntil(() => Object.FindObjectOfType<CharacterView>() != null, 1));
         Assert.DoesNotContain(Player.Logs, l => l.StartsWith("Exception"));
@@ -58,11 +58,11 @@ public class StartTests : GameTest
         Player.Frame();
         var tips = Object.FindObjectOfType<TipsWidget>();
         Assert.True(tips.gameObject.activeInHierarchy);
-        var shown = StartObjects.Get<Transform>(tips, "_tips");
+        var shown = Kit.Get<Transform>(tips, "_tips");
         Assert.True(shown.Find("Exit").gameObject.activeSelf);
         Assert.False(shown.Find("BackToHome").gameObject.activeSelf);
 
-        Player.Click(StartObjects.Get<Button>(tips, "_yesButton"));
+        Player.Click(Kit.Get<Button>(tips, "_yesButton"));
         Assert.True(Player.QuitRequested);
     }
 
@@ -70,13 +70,13 @@ public class StartTests : GameTest
     public void TheCustomersComeInAndNextChangesToTheFoodMenu()
     {
         var view = StartObjects.Enter<CharacterView>("NPC");
-        var next = StartObjects.Get<Button>(view, "_nextButton");
+        var next = Kit.Get<Button>(view, "_nextButton");
         Assert.False(next.gameObject.activeSelf);
 
         Assert.True(Player.RunUntil(() => next.gameObject.activeSelf, 3));
         Player.Run(0.1f);
         var places = new[] { new Vector3(9, -411, 0), new Vector3(-257, -152, 0), new Vector3(8, -144, 0), new Vector3(262, -162, 0) };
-        var customers = StartObjects.Get<Armature[]>(view, "_children");
+        var customers = Kit.Get<Armature[]>(view, "_children");
         for (int i = 0; i < 4; i++)
         {
             Assert.Equal(places[i], customers[i].transform.localPosition);
@@ -94,7 +94,7 @@ public class StartTests : GameTest
     public void ADishTappedThenCookSetsTheGameAndChangesToItsScene()
     {
         var view = StartObjects.Enter<FoodChooseView>("FoodChoose");
-        var cook = StartObjects.Get<Button>(view, "_cookButton");
+        var cook = Kit.Get<Button>(view, "_cookButton");
 
         Player.Tap(Kit.At(Kit.Find("Corn")));
         Assert.Equal(GameType.Corn, Singleton<GameModel>.Instance.Game);
@@ -135,20 +135,20 @@ static class StartObjects
         Player.RegisterScene("CornMake", () => Kit.Canvas());
         Kit.RegisterView<LoginView>(view =>
         {
-            var play = Get<Button>(view, "_playButton").transform;
-            var logo = Get<GameObject>(view, "_logoObj").transform;
+            var play = Kit.Get<Button>(view, "_playButton").transform;
+            var logo = Kit.Get<GameObject>(view, "_logoObj").transform;
             for (int i = 0; i < 2; i++)
             {
                 Kit.Node<ScaleAnimation>("scale" + i, play).scaleList.AddRange(new[] { Vector3.one, new Vector3(1.1f, 1.1f, 1) });
                 Kit.Node<PositionAnimation>("move" + i, logo).positionList.AddRange(new[] { Vector3.zero, new Vector3(0, 100, 0) });
             }
-            Get<GameObject>(view, "_effect").AddComponent<Particle2DSystem>();
+            Kit.Get<GameObject>(view, "_effect").AddComponent<Particle2DSystem>();
         });
         Kit.RegisterView<StoreWidget>();
         Kit.RegisterView<TipsWidget>(tips =>
         {
-            Kit.Node("Exit", Get<Transform>(tips, "_tips"));
-            Kit.Node("BackToHome", Get<Transform>(tips, "_tips"));
+            Kit.Node("Exit", Kit.Get<Transform>(tips, "_tips"));
+            Kit.Node("BackToHome", Kit.Get<Transform>(tips, "_tips"));
         });
         Player.RegisterPrefab("UIPrefab/Views/CharacterView", () =>
         {
@@ -161,7 +161,7 @@ static class StartObjects
             }
             Player.SetField(view, "_headButton", heads);
             Kit.Wire(view, ("_children", 4));
-            foreach (var customer in Get<Armature[]>(view, "_children"))
+            foreach (var customer in Kit.Get<Armature[]>(view, "_children"))
             {
                 Kit.Node("jia", Kit.Node("slots", customer.transform).transform);
             }
@@ -211,17 +211,4 @@ static class StartObjects
         return Object.FindObjectOfType<T>();
     }
 
-    /// <summary>A field's value, by name along the type chain.</summary>
-    public static T Get<T>(object target, string field)
-    {
-        for (var t = target.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (f != null)
-            {
-                return (T)f.GetValue(target);
-            }
-        }
-        return default(T);
-    }
 }

@@ -15,7 +15,7 @@ public class TacoTests : GameTest
         Register();
         Kit.RegisterView<FoodChooseView>(v =>
         {
-            var foods = WidgetKit.Get<List<RectTransform>>(v, "_foodList");
+            var foods = Kit.Get<List<RectTransform>>(v, "_foodList");
             var pages = new[] { Kit.Node("page1", v.transform), Kit.Node("page2", v.transform), Kit.Node("page3", v.transform) };
             var names = new[] { "Taco", "Corn", "Cookie", "Cake", "Rice" };
             for (int i = 0; i < foods.Count; i++)
@@ -24,20 +24,20 @@ public class TacoTests : GameTest
                 foods[i].SetParent(pages[i == 0 ? 0 : 2 - i % 2].transform, false);
             }
             foods[0].localPosition = new Vector3(0, 200, 0);
-            WidgetKit.Get<Button>(v, "_cookButton").transform.localPosition = new Vector3(0, -300, 0);
+            Kit.Get<Button>(v, "_cookButton").transform.localPosition = new Vector3(0, -300, 0);
         }, ("_foodList", 5));
         Player.RegisterScene("TacoMake", TacoScene);
         Player.Build(() => Player.SetField(Kit.Canvas().gameObject.AddComponent<FoodChooseScene>(), "start", true));
         Player.Frame();
 
         Player.Tap(Kit.At(Kit.Find("Taco")));
-        Player.Tap(Kit.At(WidgetKit.Get<Button>(ViewManager.Instance.GetView<FoodChooseView>(), "_cookButton")));
+        Player.Tap(Kit.At(Kit.Get<Button>(ViewManager.Instance.GetView<FoodChooseView>(), "_cookButton")));
         Assert.True(Player.RunUntil(() => ViewManager.Instance.GetView<TacoView>() != null, 5));
         Assert.Equal("TacoMake", SceneManger.Instance.currentScene);
 
-        var steps = WidgetKit.Get<List<BaseStep>>(ViewManager.Instance.GetView<TacoView>(), "_steps");
+        var steps = Kit.Get<List<BaseStep>>(ViewManager.Instance.GetView<TacoView>(), "_steps");
         Player.Run(1.6f);
-        Player.Tap(Kit.At(WidgetKit.Get<Button>(steps[0], "_type2Button")));
+        Player.Tap(Kit.At(Kit.Get<Button>(steps[0], "_type2Button")));
         // The second shell needs no rolling: step 2 passes it on to the frying.
         Assert.True(Player.RunUntil(() => Singleton<GameModel>.Instance.CurrentStep == 2, 3));
         Assert.Equal(2, Singleton<GameModel>.Instance.TacoType);
@@ -61,17 +61,17 @@ public class TacoTests : GameTest
         int finished = -1;
         Messenger.AddListener<int>("GameFinishStep", s => finished = s);
         step.Begin();
-        var taco = WidgetKit.Get<DynamicAsset>(step, "_panTaco1");
+        var taco = Kit.Get<DynamicAsset>(step, "_panTaco1");
         Assert.True(Player.RunUntil(() => taco.url == "CCATS1073/UI/taco/3/taco4.png", 40));
         Player.Run(1);
         Assert.True(Singleton<GameModel>.Instance.Progress >= 1);
 
         // The player takes the taco with the clamp and lets go over the pan: the clamp springs back.
-        var clamp = WidgetKit.Get<UGUIDrag>(step, "_clamp");
-        Player.Drag(Kit.At(clamp), Kit.At(WidgetKit.Get<RectTransform>(step, "_fryingPan")));
-        Assert.Same(WidgetKit.Get<RectTransform>(step, "_clampFood"), taco.transform.parent);
+        var clamp = Kit.Get<UGUIDrag>(step, "_clamp");
+        Player.Drag(Kit.At(clamp), Kit.At(Kit.Get<RectTransform>(step, "_fryingPan")));
+        Assert.Same(Kit.Get<RectTransform>(step, "_clampFood"), taco.transform.parent);
         Player.Run(0.5f);
-        var plate = WidgetKit.Get<RectTransform>(step, "_plate");
+        var plate = Kit.Get<RectTransform>(step, "_plate");
         Player.Drag(Kit.At(clamp), Kit.At(plate));
 
         Assert.True(Player.RunUntil(() => finished == 2, 5));
@@ -94,18 +94,18 @@ public class TacoTests : GameTest
             step = Step4(canvas);
         });
         step.Begin();
-        var grid = WidgetKit.Get<RectTransform>(step, "grid");
+        var grid = Kit.Get<RectTransform>(step, "grid");
         Assert.True(Player.RunUntil(() => grid.childCount == 10, 10));
         Player.Run(0.7f);
 
         var meat = grid.Find("1").GetComponent<TacoAddFood>();
-        Player.Drag(Kit.At(meat._materialsDrag), Kit.At(WidgetKit.Get<RectTransform>(step, "_platTaco1Food")));
+        Player.Drag(Kit.At(meat._materialsDrag), Kit.At(Kit.Get<RectTransform>(step, "_platTaco1Food")));
         Player.Run(1);
 
-        var added = WidgetKit.Get<DynamicAsset>(step, "_plateTaco1Meat");
+        var added = Kit.Get<DynamicAsset>(step, "_plateTaco1Meat");
         Assert.True(added.gameObject.activeSelf);
         Assert.Equal("CCATS1073/UI/taco/5-6/taco/meat/1.png", added.url);
-        Assert.True(WidgetKit.Get<Button>(step, "nextButton").gameObject.activeSelf);
+        Assert.True(Kit.Get<Button>(step, "nextButton").gameObject.activeSelf);
         Assert.DoesNotContain(Player.Logs, l => l.StartsWith("Exception"));
     }
 
@@ -116,7 +116,7 @@ public class TacoTests : GameTest
         Singleton<GameModel>.Instance.Game = GameType.Taco;
         Player.Build(TacoScene);
         Player.Frame();
-        var steps = WidgetKit.Get<List<BaseStep>>(ViewManager.Instance.GetView<TacoView>(), "_steps");
+        var steps = Kit.Get<List<BaseStep>>(ViewManager.Instance.GetView<TacoView>(), "_steps");
         // Shell, rolling, frying and fillings, each played in the tests above, end as the steps end them.
         for (int i = 0; i < 4; i++)
         {
@@ -125,13 +125,13 @@ public class TacoTests : GameTest
         var cheese = WidgetKit.Items(10);
         Player.Tap(Kit.At(cheese["1"]));
         Player.Run(1);
-        Player.Tap(Kit.At(WidgetKit.Get<RectTransform>(steps[4], "_grinder")));
-        var next = WidgetKit.Get<Button>(steps[4], "nextButton");
+        Player.Tap(Kit.At(Kit.Get<RectTransform>(steps[4], "_grinder")));
+        var next = Kit.Get<Button>(steps[4], "nextButton");
         Assert.True(Player.RunUntil(() => next.gameObject.activeInHierarchy, 5));
         Player.Tap(Kit.At(next));
 
         Assert.True(Player.RunUntil(() => Object.FindObjectOfType<EatWidget>() != null, 3));
-        Assert.True(WidgetKit.Get<List<Button>>(Object.FindObjectOfType<EatWidget>(), "_games")[0].gameObject.activeSelf);
+        Assert.True(Kit.Get<List<Button>>(Object.FindObjectOfType<EatWidget>(), "_games")[0].gameObject.activeSelf);
         Assert.DoesNotContain(Player.Logs, l => l.StartsWith("Exception"));
     }
 
@@ -142,11 +142,11 @@ public class TacoTests : GameTest
         WidgetKit.Finger();
         WidgetKit.Progress();
         WidgetKit.Dec();
-        Kit.RegisterView<EatWidget>(w => WidgetKit.Get<List<Button>>(w, "_games")[0].name = "Taco");
+        Kit.RegisterView<EatWidget>(w => Kit.Get<List<Button>>(w, "_games")[0].name = "Taco");
         Kit.RegisterView<TacoView>(v =>
         {
             v.start = true;
-            WidgetKit.Get<LockedObj>(v, "_locked").gameObject.AddComponent<Button>();
+            Kit.Get<LockedObj>(v, "_locked").gameObject.AddComponent<Button>();
             var steps = new List<BaseStep> { Step1(v.transform), Kit.Wire(Kit.Node<TacoMakeStep2>("TacoMakeStep2", v.transform)),
                 Step3(v.transform), Step4(v.transform), WidgetKit.Step5(v.transform) };
             for (int i = 0; i < steps.Count; i++)
@@ -167,8 +167,8 @@ public class TacoTests : GameTest
     static TacoMakeStep1 Step1(Transform parent)
     {
         var step = Kit.Wire(Kit.Node<TacoMakeStep1>("TacoMakeStep1", parent));
-        WidgetKit.Get<Button>(step, "_type1Button").gameObject.AddComponent<AngleAnimation>();
-        WidgetKit.Get<Button>(step, "_type2Button").gameObject.AddComponent<AngleAnimation>();
+        Kit.Get<Button>(step, "_type1Button").gameObject.AddComponent<AngleAnimation>();
+        Kit.Get<Button>(step, "_type2Button").gameObject.AddComponent<AngleAnimation>();
         return step;
     }
 
@@ -176,15 +176,15 @@ public class TacoTests : GameTest
     static TacoMakeStep3 Step3(Transform parent)
     {
         var step = Kit.Wire(Kit.Node<TacoMakeStep3>("TacoMakeStep3", parent));
-        var clamp = WidgetKit.Get<UGUIDrag>(step, "_clamp");
+        var clamp = Kit.Get<UGUIDrag>(step, "_clamp");
         clamp.gameObject.AddComponent<Button>();
         clamp.gameObject.AddComponent<DragTrigger>();
-        WidgetKit.Get<RectTransform>(step, "_clampFood").SetParent(clamp.transform, false);
-        WidgetKit.Get<RectTransform>(step, "_bg").GetComponent<Image>().raycastTarget = false;
-        WidgetKit.Get<DynamicAsset>(step, "_panTaco1").url = "CCATS1073/UI/taco/3/taco1.png";
+        Kit.Get<RectTransform>(step, "_clampFood").SetParent(clamp.transform, false);
+        Kit.Get<RectTransform>(step, "_bg").GetComponent<Image>().raycastTarget = false;
+        Kit.Get<DynamicAsset>(step, "_panTaco1").url = "CCATS1073/UI/taco/3/taco1.png";
         foreach (var (field, width) in new[] { ("_fryingPan", 300), ("_plate", 200) })
         {
-            var trigger = WidgetKit.Get<RectTransform>(step, field);
+            var trigger = Kit.Get<RectTransform>(step, field);
             trigger.sizeDelta = new Vector2(width, 120);
             trigger.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
         }
@@ -195,14 +195,14 @@ public class TacoTests : GameTest
     static TacoMakeStep4 Step4(Transform parent)
     {
         var step = Kit.Wire(Kit.Node<TacoMakeStep4>("TacoMakeStep4", parent));
-        var food = WidgetKit.Get<TacoAddFood>(step, "_materialsItem");
+        var food = Kit.Get<TacoAddFood>(step, "_materialsItem");
         food.GetComponent<Image>().raycastTarget = false;
-        WidgetKit.Get<DynamicAsset>(food, "_materials").GetComponent<Image>().raycastTarget = false;
+        Kit.Get<DynamicAsset>(food, "_materials").GetComponent<Image>().raycastTarget = false;
         food._materialsDrag.gameObject.AddComponent<DynamicAsset>();
-        Player.SetField(food._materialsDrag, "point", WidgetKit.Get<RectTransform>(step, "_platTaco1Food"));
-        WidgetKit.Get<LockedObj>(food, "_lockedObj").gameObject.AddComponent<Button>();
+        Player.SetField(food._materialsDrag, "point", Kit.Get<RectTransform>(step, "_platTaco1Food"));
+        Kit.Get<LockedObj>(food, "_lockedObj").gameObject.AddComponent<Button>();
         food.gameObject.SetActive(false);
-        WidgetKit.Get<DynamicAsset>(step, "_plateTaco1Meat").gameObject.SetActive(false);
+        Kit.Get<DynamicAsset>(step, "_plateTaco1Meat").gameObject.SetActive(false);
         return step;
     }
 }

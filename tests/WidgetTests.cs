@@ -20,10 +20,10 @@ public class WidgetTests : GameTest
             WidgetKit.Bare(w);
             foreach (var key in new[] { "Exit", "StartOver", "Reset" })
             {
-                Kit.Node(key, WidgetKit.Get<Transform>(w, "_tips"));
+                Kit.Node(key, Kit.Get<Transform>(w, "_tips"));
             }
-            WidgetKit.Get<Button>(w, "_yesButton").transform.localPosition = new Vector3(-200, -200, 0);
-            WidgetKit.Get<Button>(w, "_noButton").transform.localPosition = new Vector3(200, -200, 0);
+            Kit.Get<Button>(w, "_yesButton").transform.localPosition = new Vector3(-200, -200, 0);
+            Kit.Get<Button>(w, "_noButton").transform.localPosition = new Vector3(200, -200, 0);
         });
         Player.Build(() =>
         {
@@ -35,11 +35,11 @@ public class WidgetTests : GameTest
         // As the recipe views' home buttons ask it: yes also closes the tip by name.
         Singleton<GameModel>.Instance.ShowTips("StartOver", () => { yes++; WidgetManager.CloseWidget("TipsWidget"); }, () => no++);
         var tips = WidgetManager.GetWidget<TipsWidget>();
-        var shown = WidgetKit.Get<Transform>(tips, "_tips");
+        var shown = Kit.Get<Transform>(tips, "_tips");
         Assert.True(shown.Find("StartOver").gameObject.activeSelf);
         Assert.False(shown.Find("Exit").gameObject.activeSelf);
 
-        var yesButton = Kit.At(WidgetKit.Get<Button>(tips, "_yesButton"));
+        var yesButton = Kit.At(Kit.Get<Button>(tips, "_yesButton"));
         Player.Tap(yesButton);
         Player.Tap(yesButton);
         Player.Run(0.5f);
@@ -65,9 +65,9 @@ public class WidgetTests : GameTest
         });
         step.Begin();
         var items = WidgetKit.Items(10);
-        var sprinkle = WidgetKit.Get<DynamicAsset>(step, "_addCheeseItem");
+        var sprinkle = Kit.Get<DynamicAsset>(step, "_addCheeseItem");
 
-        Assert.True(WidgetKit.Get<LockedObj>(items["2"], "_locked").gameObject.activeSelf);
+        Assert.True(Kit.Get<LockedObj>(items["2"], "_locked").gameObject.activeSelf);
         Player.Tap(Kit.At(items["2"]));
         Player.Run(0.5f);
         Assert.True(string.IsNullOrEmpty(sprinkle.url));
@@ -85,7 +85,7 @@ public class WidgetTests : GameTest
     {
         Kit.RegisterView<CharacterView>(v =>
         {
-            foreach (var child in WidgetKit.Get<Armature[]>(v, "_children"))
+            foreach (var child in Kit.Get<Armature[]>(v, "_children"))
             {
                 Kit.Node("jia", Kit.Node("slots", child.transform).transform);
             }
@@ -99,8 +99,8 @@ public class WidgetTests : GameTest
         Kit.RegisterView<TakePhotoWidget>(w =>
         {
             WidgetKit.Bare(w);
-            WidgetKit.Get<RectTransform>(w, "_photoArea").sizeDelta = new Vector2(300, 400);
-            WidgetKit.Get<Button>(w, "_shootButton").transform.localPosition = new Vector3(0, -450, 0);
+            Kit.Get<RectTransform>(w, "_photoArea").sizeDelta = new Vector2(300, 400);
+            Kit.Get<Button>(w, "_shootButton").transform.localPosition = new Vector3(0, -450, 0);
         });
         RectTransform canvas = null;
         Player.Build(() =>
@@ -113,7 +113,7 @@ public class WidgetTests : GameTest
 
         Player.Tap(Kit.At(Kit.Find("girl_2")));
         var camera = WidgetManager.GetWidget<TakePhotoWidget>();
-        Player.Tap(Kit.At(WidgetKit.Get<Button>(camera, "_shootButton")));
+        Player.Tap(Kit.At(Kit.Get<Button>(camera, "_shootButton")));
         var photo = Kit.Find("girl_2").GetComponent<RawImage>();
         Assert.Equal(300, photo.texture.width);
         Assert.Same(photo.texture, photo.material.GetTexture("girl_2"));
@@ -139,19 +139,6 @@ public class WidgetTests : GameTest
 /// </summary>
 static class WidgetKit
 {
-    /// <summary>A serialized field's value, by name along the type chain.</summary>
-    public static T Get<T>(object target, string field)
-    {
-        for (var t = target.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (f != null)
-            {
-                return (T)f.GetValue(target);
-            }
-        }
-        throw new System.ArgumentException(field);
-    }
 
     /// <summary>A widget whose back lets taps through and that has no close or mask button.</summary>
     public static void Bare(BaseWidget w)
@@ -179,7 +166,7 @@ static class WidgetKit
         Player.RegisterPrefab("UIPrefab/Others/Finger", () =>
         {
             var finger = Kit.Wire(Kit.Node<FingerView>("Finger"));
-            Frames(Get<FrameAnimation>(finger, "_animation"));
+            Frames(Kit.Get<FrameAnimation>(finger, "_animation"));
             foreach (var g in finger.GetComponentsInChildren<Graphic>(true))
             {
                 g.raycastTarget = false;
@@ -194,7 +181,7 @@ static class WidgetKit
         Kit.RegisterView<ProgressWidget>(w =>
         {
             Bare(w);
-            Get<Image>(w, "_bar").raycastTarget = false;
+            Kit.Get<Image>(w, "_bar").raycastTarget = false;
         });
     }
 
@@ -204,12 +191,12 @@ static class WidgetKit
         Kit.RegisterView<DecWidget>(w =>
         {
             Bare(w);
-            var content = Get<RectTransform>(w, "_content");
+            var content = Kit.Get<RectTransform>(w, "_content");
             content.localPosition = new Vector3(0, -400, 0);
             content.GetComponent<Image>().raycastTarget = false;
-            var item = Get<DecFoodItem>(w, "_itemTemplate");
+            var item = Kit.Get<DecFoodItem>(w, "_itemTemplate");
             item.gameObject.AddComponent<Button>();
-            Get<LockedObj>(item, "_locked").gameObject.AddComponent<Button>();
+            Kit.Get<LockedObj>(item, "_locked").gameObject.AddComponent<Button>();
         });
     }
 
@@ -232,9 +219,9 @@ static class WidgetKit
     public static TacoMakeStep5 Step5(Transform parent)
     {
         var step = Kit.Wire(Kit.Node<TacoMakeStep5>("TacoMakeStep5", parent));
-        Get<RectTransform>(step, "_grinder").gameObject.AddComponent<Button>();
-        Get<DynamicAsset>(step, "_grinderCheese").gameObject.AddComponent<PositionAnimation>();
-        Get<Button>(step, "nextButton").transform.localPosition = new Vector3(700, -200, 0);
+        Kit.Get<RectTransform>(step, "_grinder").gameObject.AddComponent<Button>();
+        Kit.Get<DynamicAsset>(step, "_grinderCheese").gameObject.AddComponent<PositionAnimation>();
+        Kit.Get<Button>(step, "nextButton").transform.localPosition = new Vector3(700, -200, 0);
         return step;
     }
 }

@@ -212,7 +212,6 @@ public class CakeTests : GameTest
 /// </summary>
 static class CakeKit
 {
-
     public static List<Vector3> Pulse()
     {
         return new List<Vector3> { Vector3.one, new Vector3(1.1f, 1.1f, 1) };

@@ -115,7 +115,6 @@ public static class CornPrefabs
         }
     }
 
-
     /// <summary>Moves the held pointer along the points in small steps, a frame each.</summary>
     public static void Stroke(params Vector2[] points)
     {

@@ -160,7 +160,6 @@ public class RiceTests : GameTest
 /// </summary>
 static class RiceKit
 {
-
     public static void Register()
     {
         Kit.RegisterView<RiceView>(v =>

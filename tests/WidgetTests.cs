@@ -139,7 +139,6 @@ public class WidgetTests : GameTest
 /// </summary>
 static class WidgetKit
 {
-
     /// <summary>A widget whose back lets taps through and that has no close or mask button.</summary>
     public static void Bare(BaseWidget w)
     {

@@ -11,11 +11,6 @@ public class RateUsWidget : BaseWidget
     private Button _rateButton;
     [SerializeField]
     private Button _laterButton;
-    /// <summary>
-    /// The game's Google Play page; the package is the one the product ids in AppConfigs use.
-    /// </summary>
-    [SerializeField]
-    private string _storeUrl = "market://details?id=com.fenlemex.mexican_food_maker";
 
     public override void Init()
     {
@@ -28,7 +23,7 @@ public class RateUsWidget : BaseWidget
     {
         AudioManager.Instance.PlaySoundEffect(SoundConfig.Sound_ClickButton);
         Singleton<LockModel>.Instance.SaveRateused();
-        Application.OpenURL(_storeUrl);
+        Application.OpenURL("market://details?id=" + Application.identifier);
         Close();
     }
 

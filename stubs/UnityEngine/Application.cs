@@ -15,6 +15,7 @@ namespace UnityEngine
         }
 
         public static RuntimePlatform platform => RuntimePlatform.Android;
+        public static string identifier => "com.example.game";
         public static string persistentDataPath => Directory.CreateDirectory(Path.Combine(_root, "persistent")).FullName;
         public static string streamingAssetsPath => Directory.CreateDirectory(Path.Combine(_root, "StreamingAssets")).FullName;
 

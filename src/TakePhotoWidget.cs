@@ -46,11 +46,14 @@ public class TakePhotoWidget : BaseWidget
     /// </summary>
     private Texture2D capture()
     {
-        Vector2 size = _photoArea.rect.size;
-        Vector3 scale = _photoArea.lossyScale;
-        int width = (int)Mathf.Abs(size.x * scale.x);
-        int height = (int)Mathf.Abs(size.y * scale.y);
-        Vector3 center = Camera.main.WorldToScreenPoint(_photoArea.position);
+        // The photo area's corners on screen (corners 0 and 2: bottom left and top right).
+        Vector3[] corners = new Vector3[4];
+        _photoArea.GetWorldCorners(corners);
+        Vector3 min = Camera.main.WorldToScreenPoint(corners[0]);
+        Vector3 max = Camera.main.WorldToScreenPoint(corners[2]);
+        int width = (int)Mathf.Abs(max.x - min.x);
+        int height = (int)Mathf.Abs(max.y - min.y);
+        Vector3 center = (min + max) / 2;
 
         RenderTexture rt = RenderTexture.GetTemporary(Screen.width, Screen.height, 16, RenderTextureFormat.ARGB32);
         Camera.main.targetTexture = rt;

@@ -88,7 +88,7 @@ public class UGUIDrag : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
         {
             return;
         }
-        _grabOffset = transform.position - pointerWorld(eventData.position);
+        _grabOffset = transform.position - pointerWorld(eventData.position, eventData);
         _pressed = true;
         if (_stopped)
         {
@@ -110,7 +110,7 @@ public class UGUIDrag : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
         }
         if (!_pressed)
         {
-            _grabOffset = transform.position - pointerWorld(eventData.pressPosition);
+            _grabOffset = transform.position - pointerWorld(eventData.pressPosition, eventData);
         }
         if (dragingParentNode != null && transform.parent != dragingParentNode)
         {
@@ -137,7 +137,7 @@ public class UGUIDrag : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
         {
             return;
         }
-        transform.position = pointerWorld(eventData.position) + _grabOffset;
+        transform.position = pointerWorld(eventData.position, eventData) + _grabOffset;
         checkTriggers();
         if (isDragging && OnDragAction != null)
         {
@@ -194,10 +194,13 @@ public class UGUIDrag : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
         }
     }
 
-    // The canvas is screen-space overlay, so a screen point is also a world point.
-    private Vector3 pointerWorld(Vector2 screen)
+    // The world point under a screen point on this object's plane, through the camera of the
+    // canvas pressed on (null for a screen-space overlay canvas: a screen point is a world point).
+    private Vector3 pointerWorld(Vector2 screen, PointerEventData eventData)
     {
-        return new Vector3(screen.x, screen.y, transform.position.z);
+        Vector3 world;
+        RectTransformUtility.ScreenPointToWorldPointInRectangle(transform as RectTransform, screen, eventData.pressEventCamera, out world);
+        return world;
     }
 
     // Sends OnHover with the trigger colliders under this object on every drag move, and

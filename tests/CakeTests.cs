@@ -57,6 +57,37 @@ public class CakeTests : GameTest
     }
 
     [Fact]
+    public void OnACameraCanvasTapsOnTheCakePlaceTheChosenDecorationAndNextsPhotoOpensEatWidget()
+    {
+        Singleton<GameModel>.Instance.Game = GameType.Cake;
+        WidgetKit.Dec();
+        var steps = CakeKit.Scene(false, true);
+        for (int i = 0; i < 9; i++)
+        {
+            steps[i].SendFinishMessage();
+        }
+        var step = steps[9];
+        Player.Tap(Kit.At(WidgetKit.Items(13)["1"]));
+
+        // The step bounds taps by the area's world position ± half its size, against points local to the area:
+        // these agree on a camera canvas, whose world units are small around the origin.
+        var area = Kit.Get<RectTransform>(step, "_clickArea");
+        foreach (var offset in new[] { new Vector2(-200, 80), new Vector2(150, -60) })
+        {
+            Player.Tap(Kit.At(area) + offset);
+            Player.Run(0.2f);
+        }
+        Assert.Equal(2, area.childCount);
+        Assert.True(Vector2.Distance(new Vector2(150, -60), area.GetChild(1).localPosition) < 0.5f);
+        Assert.Equal("DALNEREL/UI/cake/6/dec1.png", area.GetChild(1).GetComponent<DynamicAsset>().url);
+        Player.Tap(Kit.At(Kit.Get<Button>(step, "nextButton")));
+
+        Assert.True(Player.RunUntil(() => WidgetManager.GetWidget<EatWidget>() != null, 3));
+        Assert.NotNull(Singleton<GameModel>.Instance.Picture);
+        Assert.DoesNotContain(Player.Logs, l => l.StartsWith("Exception"));
+    }
+
+    [Fact]
     public void ALockedCakeOpensTheMiniStoreAndStartsOnlyWhenBuyingAllFoodUnlocksIt()
     {
         var steps = CakeKit.Scene(true);
@@ -217,13 +248,13 @@ static class CakeKit
         return new List<Vector3> { Vector3.one, new Vector3(1.1f, 1.1f, 1) };
     }
 
-    /// <summary>The CakeMake scene with `start` on, run to its first frame; the view's steps.</summary>
-    public static List<BaseStep> Scene(bool locked)
+    /// <summary>The CakeMake scene (on a camera-mode canvas if asked) with `start` on, run to its first frame; the view's steps.</summary>
+    public static List<BaseStep> Scene(bool locked, bool camera = false)
     {
         Kit.RegisterSceneManger();
         Widgets();
         Kit.RegisterView<CakeMakeView>(v => View(v, locked), ("_steps", 0));
-        Player.Build(() => Player.SetField(Kit.Canvas().gameObject.AddComponent<CakeMakeScene>(), "start", true));
+        Player.Build(() => Player.SetField((camera ? Kit.CameraCanvas() : Kit.Canvas()).gameObject.AddComponent<CakeMakeScene>(), "start", true));
         Player.Frame();
         return Kit.Get<List<BaseStep>>(ViewManager.Instance.GetView<CakeMakeView>(), "_steps");
     }
@@ -356,11 +387,19 @@ static class CakeKit
         powder.gameObject.AddComponent<AlphaAnimation>().alphaList = new List<float> { 1, 0 };
         Trigger(Kit.Node("bowl", Kit.Get<RectTransform>(step1, "_bowlParent")), "trigger_Bowl", 0, 0, 300, 200);
         Kit.Get<RectTransform>(steps[1], "_butterParent").gameObject.AddComponent<Button>();
+        // Step 10: the click area on the cake (a Button) takes the taps; Next sits at the side.
+        var area = Kit.Get<RectTransform>(steps[9], "_clickArea");
+        area.gameObject.AddComponent<Button>();
+        area.localPosition = new Vector3(0, -50, 0);
+        area.sizeDelta = new Vector2(800, 500);
+        var next = Kit.Get<Button>(steps[9], "nextButton");
+        next.transform.localPosition = new Vector3(700, 300, 0);
         foreach (var step in steps)
         {
             Prepare(step, "_milk", "_salt");
             step.gameObject.SetActive(false);
         }
+        area.GetComponent<Image>().raycastTarget = next.GetComponent<Image>().raycastTarget = true;
         Player.SetField(view, "_steps", steps);
     }
 

@@ -77,6 +77,21 @@ public static class Kit
     }
 
     /// <summary>
+    /// A Screen Space - Camera canvas: the main camera (orthographic, size 5.4, at the origin) drives it to 1920x1080
+    /// at scale 0.01 around the origin, so world units are 100 screen pixels.
+    /// </summary>
+    public static RectTransform CameraCanvas(string name = "Canvas")
+    {
+        var camera = new GameObject("Main Camera").AddComponent<Camera>();
+        camera.orthographic = true;
+        camera.orthographicSize = 5.4f;
+        var canvas = Node<Canvas>(name);
+        canvas.GetComponent<Image>().raycastTarget = false;
+        canvas.worldCamera = camera;
+        return (RectTransform)canvas.transform;
+    }
+
+    /// <summary>
     /// Fills every empty serialized field of c that holds objects (a GameObject, a component, or an array or list
     /// of them) with new children named after the field: counts names the length of a list field (default 3).
     /// The game's own components made this way are wired too, one level down (but for UGUIDrag).
@@ -210,15 +225,16 @@ public static class Kit
         });
     }
 
-    /// <summary>The screen point at the centre of an object (world units are screen pixels).</summary>
+    /// <summary>The screen point at the centre of an object, through the main camera (overlay: world units are screen pixels).</summary>
     public static Vector2 At(Component c)
     {
-        return c.transform.position;
+        return At(c.gameObject);
     }
 
     /// <summary>The screen point at the centre of an object.</summary>
     public static Vector2 At(GameObject go)
     {
-        return go.transform.position;
+        var camera = Camera.main;
+        return camera != null ? camera.WorldToScreenPoint(go.transform.position) : go.transform.position;
     }
 }

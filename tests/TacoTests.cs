@@ -89,7 +89,7 @@ public class TacoTests : GameTest
         TacoMakeStep4 step = null;
         Player.Build(() =>
         {
-            var canvas = Kit.Canvas();
+            var canvas = Kit.CameraCanvas();
             ViewManager.Instance.Init(canvas);
             step = Step4(canvas);
         });
@@ -98,8 +98,9 @@ public class TacoTests : GameTest
         Assert.True(Player.RunUntil(() => grid.childCount == 10, 10));
         Player.Run(0.7f);
 
+        // On the camera canvas the taco takes the meat from 1.8 world units (180 px) away: a drop 50 px off is on it.
         var meat = grid.Find("1").GetComponent<TacoAddFood>();
-        Player.Drag(Kit.At(meat._materialsDrag), Kit.At(Kit.Get<RectTransform>(step, "_platTaco1Food")));
+        Player.Drag(Kit.At(meat._materialsDrag), Kit.At(Kit.Get<RectTransform>(step, "_platTaco1Food")) + new Vector2(50, -30));
         Player.Run(1);
 
         var added = Kit.Get<DynamicAsset>(step, "_plateTaco1Meat");

@@ -35,7 +35,7 @@ public class PaintCompleteChecker : MonoBehaviour
         _grid.Clear();
     }
 
-    /// <summary>Paints at a screen point, joined to the stroke's previous point (camera: null for an overlay canvas).</summary>
+    /// <summary>Paints at a screen point, joined to the stroke's previous point (camera: null takes the root canvas's).</summary>
     public void Drawing(Vector3 screenPos, Camera camera = null)
     {
         _grid.Paint(Area, screenPos, camera, PaintGrid.Radius(_pen, _brushScale), true);

@@ -49,8 +49,8 @@ public class RenderTexturePainter : MonoBehaviour
     }
 
     /// <summary>
-    /// Paints at a screen point, joined to the stroke's previous point. camera is the canvas camera (null for a
-    /// screen-space overlay canvas). endStroke ends the stroke after this point.
+    /// Paints at a screen point, joined to the stroke's previous point. camera is the canvas camera (null takes
+    /// the root canvas's: none for a screen-space overlay canvas). endStroke ends the stroke after this point.
     /// </summary>
     public void Drawing(Vector3 screenPos, Camera camera = null, bool endStroke = false)
     {

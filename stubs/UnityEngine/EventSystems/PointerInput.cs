@@ -24,12 +24,15 @@ namespace UnityEngine.EventSystems
 
         private static void Step()
         {
+            Canvas.DriveRoots();
             Vector3 m = Input.mousePosition;
             Vector2 pos = new Vector2(m.x, m.y);
+            Camera cam;
             if (Input.GetMouseButtonDown(0))
             {
                 _data = new PointerEventData { position = pos, pressPosition = pos };
-                _pressHit = Raycast(pos);
+                _pressHit = Raycast(pos, out cam);
+                _data.pressEventCamera = _data.enterEventCamera = cam;
                 _dragTarget = HandlerObject<IDragHandler>(_pressHit);
                 Send<IPointerDownHandler>(_pressHit, h => h.OnPointerDown(_data));
             }
@@ -37,6 +40,8 @@ namespace UnityEngine.EventSystems
             {
                 _data.delta = pos - _data.position;
                 _data.position = pos;
+                Raycast(pos, out cam);
+                _data.enterEventCamera = cam;
                 if (!_data.dragging && _dragTarget != null && Vector2.Distance(pos, _data.pressPosition) > DragThreshold)
                 {
                     _data.dragging = true;
@@ -50,12 +55,14 @@ namespace UnityEngine.EventSystems
                 _data = null;
                 data.delta = pos - data.position;
                 data.position = pos;
+                GameObject over = Raycast(pos, out cam);
+                data.enterEventCamera = cam;
                 Send<IPointerUpHandler>(_pressHit, h => h.OnPointerUp(data));
                 if (data.dragging) SendOn<IEndDragHandler>(_dragTarget, h => h.OnEndDrag(data));
                 else
                 {
                     GameObject click = HandlerObject<IPointerClickHandler>(_pressHit);
-                    if (click != null && click == HandlerObject<IPointerClickHandler>(Raycast(pos)))
+                    if (click != null && click == HandlerObject<IPointerClickHandler>(over))
                         SendOn<IPointerClickHandler>(click, h => h.OnPointerClick(data));
                 }
                 _pressHit = _dragTarget = null;
@@ -63,11 +70,21 @@ namespace UnityEngine.EventSystems
         }
 
         // The topmost hit: later in depth-first order is on top; an override-sorting Canvas with a higher order is above.
-        private static GameObject Raycast(Vector2 pos)
+        // Under a Screen Space - Camera canvas the screen point goes through its camera to world space; cam is the hit's
+        // canvas camera (null in overlay or when nothing is hit).
+        private static GameObject Raycast(Vector2 pos, out Camera cam)
         {
             GameObject best = null;
             int bestOrder = int.MinValue;
-            foreach (GameObject root in Player.Roots) Visit(root.transform, 0, pos, ref best, ref bestOrder);
+            cam = null;
+            foreach (GameObject root in Player.Roots)
+            {
+                GameObject before = best;
+                Camera rootCam = Canvas.CameraOf(root.transform);
+                Vector2 world = rootCam != null ? (Vector2)rootCam.ScreenToWorldPoint(pos) : pos;
+                Visit(root.transform, 0, world, ref best, ref bestOrder);
+                if (best != before) cam = rootCam;
+            }
             return best;
         }
 

@@ -22,7 +22,6 @@ public class CakeMakeScene : BaseScene
         // Inspector flag; when off, the view is not opened automatically from here.
         if (start)
         {
-            // OpenView already opens the view; a second Open counted the game twice.
             ViewManager.Instance.OpenView<CakeMakeView>(null);
         }
     }

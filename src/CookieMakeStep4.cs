@@ -273,8 +273,7 @@ public class CookieMakeStep4 : BaseStep {
         _blenderHand.gameObject.SetActive(true);
         _blenderHand.transform.DOLocalRotate(new Vector3(0, 0, -20), 0.8f);
 
-        // The blender is let go for dragging once it arrives, as the shell tool is (nothing else
-        // turned canDrag back on).
+        // The blender can be dragged once it has arrived, as the shell tool can.
         _blenderHand.transform.DOLocalPath(posi, 1f).OnComplete(() => _blenderHand.canDrag = true);
     }
 

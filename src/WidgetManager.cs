@@ -120,9 +120,8 @@ public class WidgetManager
                 var widgets = ViewManager.Instance.CurrentView.GetComponentsInChildren<BaseWidget>(true);
                 foreach (var widget in widgets)
                 {
-                    // This is a substring match, so a widget also matches when its object name is
-                    // any part of the requested name. The first match in hierarchy order wins.
-                    if (widgetName.IndexOf(widget.name) >= 0)
+                    // The first widget with that exact object name, in hierarchy order.
+                    if (widget.name == widgetName)
                     {
                         return widget;
                     }

@@ -3,9 +3,6 @@
 /// <summary>Kinds of ad the device's ad service shows.</summary>
 public enum AdType
 {
-    /// <summary>A full-screen ad between scenes.</summary>
-    InterstitialAds,
-
     /// <summary>A rewarded video.</summary>
-    VideoAds
+    VideoAds = 1
 }

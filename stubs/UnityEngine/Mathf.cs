@@ -6,8 +6,6 @@ namespace UnityEngine
     public static partial class Mathf
     {
         public const float PI = (float)Math.PI;
-        public const float Deg2Rad = PI / 180f;
-        public const float Rad2Deg = 180f / PI;
 
         public static float Abs(float f) => Math.Abs(f);
         public static float Max(float a, float b) => a > b ? a : b;
@@ -16,9 +14,6 @@ namespace UnityEngine
         public static float Clamp01(float v) => Clamp(v, 0, 1);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static float Repeat(float t, float length) => Clamp(t - (float)Math.Floor(t / length) * length, 0, length);
-        public static float Sqrt(float f) => (float)Math.Sqrt(f);
-        public static float Sin(float f) => (float)Math.Sin(f);
-        public static float Cos(float f) => (float)Math.Cos(f);
 
         // Shortest difference between two angles, in (-180, 180].
         public static float DeltaAngle(float current, float target)
@@ -37,8 +32,6 @@ namespace UnityEngine
 
         // Both ends inclusive.
         public static float Range(float min, float max) => min + (float)_rng.NextDouble() * (max - min);
-
-        public static float value => (float)_rng.NextDouble();
 
         internal static void Reset() => _rng = new System.Random(1);
     }

@@ -17,7 +17,6 @@ namespace UnityEngine
             set { if (this is Component c) c._gameObject._name = value; else _name = value; }
         }
 
-        public int GetInstanceID() => _id;
         internal Object MemberwiseCloneObject() => (Object)MemberwiseClone();
         public override string ToString() => name + " (" + GetType().FullName + ")";
         public override int GetHashCode() => _id;

@@ -34,7 +34,6 @@ namespace UnityEngine
 
         public static event Action OnReset;
         public static float Time => UnityEngine.Time.time;
-        public static int FrameCount => UnityEngine.Time.frameCount;
         public static bool QuitRequested { get; internal set; }
         public static List<string> Logs { get; } = new List<string>();
 

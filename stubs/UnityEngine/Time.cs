@@ -6,9 +6,7 @@ namespace UnityEngine
         internal static double realClock;   // unscaled seconds, for WaitForSecondsRealtime
 
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime => deltaTime;
         public static float time { get; internal set; }
-        public static float realtimeSinceStartup => (float)realClock;
         public static int frameCount { get; internal set; }
 
         internal static void Reset()

@@ -4,14 +4,10 @@ namespace UnityEngine.EventSystems
     public class PointerEventData
     {
         public Vector2 position;
-        public Vector2 delta;
         public Vector2 pressPosition;
         public bool dragging;
 
         /// <summary>The camera of the canvas pressed on (null for a screen-space overlay canvas or no hit).</summary>
         public Camera pressEventCamera { get; internal set; }
-
-        /// <summary>The camera of the canvas now under the pointer (null for a screen-space overlay canvas or no hit).</summary>
-        public Camera enterEventCamera { get; internal set; }
     }
 }

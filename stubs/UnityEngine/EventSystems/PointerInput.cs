@@ -32,16 +32,13 @@ namespace UnityEngine.EventSystems
             {
                 _data = new PointerEventData { position = pos, pressPosition = pos };
                 _pressHit = Raycast(pos, out cam);
-                _data.pressEventCamera = _data.enterEventCamera = cam;
+                _data.pressEventCamera = cam;
                 _dragTarget = HandlerObject<IDragHandler>(_pressHit);
                 Send<IPointerDownHandler>(_pressHit, h => h.OnPointerDown(_data));
             }
             else if (_data != null && Input.GetMouseButton(0) && pos != _data.position)
             {
-                _data.delta = pos - _data.position;
                 _data.position = pos;
-                Raycast(pos, out cam);
-                _data.enterEventCamera = cam;
                 if (!_data.dragging && _dragTarget != null && Vector2.Distance(pos, _data.pressPosition) > DragThreshold)
                 {
                     _data.dragging = true;
@@ -53,10 +50,8 @@ namespace UnityEngine.EventSystems
             {
                 PointerEventData data = _data;
                 _data = null;
-                data.delta = pos - data.position;
                 data.position = pos;
                 GameObject over = Raycast(pos, out cam);
-                data.enterEventCamera = cam;
                 Send<IPointerUpHandler>(_pressHit, h => h.OnPointerUp(data));
                 if (data.dragging) SendOn<IEndDragHandler>(_dragTarget, h => h.OnEndDrag(data));
                 else

@@ -41,6 +41,8 @@ namespace UnityEngine
         // scene activation, end of frame (WaitForEndOfFrame, then deferred Destroy).
         public static void Frame(float dt = 1f / 60f)
         {
+            // Once the game has quit (Application.Quit), the player runs no more frames.
+            if (QuitRequested) return;
             UnityEngine.Time.frameCount++;
             UnityEngine.Time.deltaTime = dt;
             UnityEngine.Time.time += dt;

@@ -336,12 +336,7 @@ static class CakeKit
 
     static void Widgets()
     {
-        Player.RegisterPrefab("UIPrefab/Others/Finger", () =>
-        {
-            var finger = Kit.Wire(Kit.Node<FingerView>("Finger"));
-            Prepare(finger);
-            return finger.gameObject;
-        });
+        Kit.RegisterFinger();
         Kit.RegisterView<ProgressWidget>(w => Prepare(w));
         Kit.RegisterView<MiniStoreWidget>();
         Kit.RegisterView<TipsWidget>(w => Kit.Node("StartOver", Kit.Get<Transform>(w, "_tips")));

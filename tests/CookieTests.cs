@@ -237,12 +237,7 @@ public class CookieTests : GameTest
             dish.name = "Cookie";
             Need<PaintCompleteChecker>(Kit.Node<RenderTexturePainter>("dish", dish.transform));
         }, ("_games", 1));
-        Player.RegisterPrefab("UIPrefab/Others/Finger", () =>
-        {
-            var finger = Kit.Wire(Kit.Node<FingerView>("Finger"));
-            Prepare(finger);
-            return finger.gameObject;
-        });
+        Kit.RegisterFinger();
         Player.Build(() => Player.SetField(Kit.Canvas().gameObject.AddComponent<CookieMakeScene>(), "start", true));
         Player.Frame();
         _steps = Kit.Get<List<BaseStep>>(ViewManager.Instance.GetView<CookieMakeView>(), "_steps");

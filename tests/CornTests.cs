@@ -215,16 +215,7 @@ public static class CornPrefabs
     public static CornMakeView OpenScene()
     {
         Kit.RegisterSceneManger();
-        Player.RegisterPrefab("UIPrefab/Others/Finger", () =>
-        {
-            var finger = Kit.Wire(Kit.Node<FingerView>("Finger"));
-            Frames(Kit.Get<FrameAnimation>(finger, "_animation"));
-            foreach (var g in finger.GetComponentsInChildren<Graphic>(true))
-            {
-                g.raycastTarget = false;
-            }
-            return finger.gameObject;
-        });
+        Kit.RegisterFinger();
         Kit.RegisterView<EatWidget>(w => Kit.Get<List<Button>>(w, "_games")[0].name = "Corn");
         Kit.RegisterView<CornMakeView>(ViewPrefab, ("_steps", 0));
         Singleton<GameModel>.Instance.Game = GameType.Corn;

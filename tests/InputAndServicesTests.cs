@@ -20,17 +20,7 @@ public class InputAndServicesTests : GameTest
     {
         var canvas = Kit.Canvas();
         ViewManager.Instance.Init(canvas);
-        Player.RegisterPrefab("UIPrefab/Others/Finger", () =>
-        {
-            var finger = Kit.Wire(Kit.Node<FingerView>("Finger"));
-            Kit.Get<FrameAnimation>(finger, "_animation").gameObject.AddComponent<DynamicAsset>();
-            Kit.Get<FrameAnimation>(finger, "_animation").SpriteUrl = new List<string> { "CCATS1073/UI/finger.png" };
-            foreach (var image in finger.GetComponentsInChildren<Image>(true))
-            {
-                image.raycastTarget = false;
-            }
-            return finger.gameObject;
-        });
+        Kit.RegisterFinger();
         return canvas;
     }
 

@@ -213,6 +213,23 @@ public static class Kit
         });
     }
 
+    /// <summary>Registers the hint finger's prefab: its frame animation has two frames, and it never takes a tap.</summary>
+    public static void RegisterFinger()
+    {
+        Player.RegisterPrefab("UIPrefab/Others/Finger", () =>
+        {
+            var finger = Wire(Node<FingerView>("Finger"));
+            var frames = Get<FrameAnimation>(finger, "_animation");
+            frames.gameObject.AddComponent<DynamicAsset>();
+            frames.SpriteUrl = new List<string> { "finger1.png", "finger2.png" };
+            foreach (var graphic in finger.GetComponentsInChildren<Graphic>(true))
+            {
+                graphic.raycastTarget = false;
+            }
+            return finger.gameObject;
+        });
+    }
+
     /// <summary>Registers a view or widget prefab at its Resources path, wired by Wire; setUp adjusts it.</summary>
     public static void RegisterView<T>(System.Action<T> setUp = null, params (string field, int count)[] counts) where T : Component
     {

@@ -191,13 +191,7 @@ static class RiceKit
             Kit.Node<RenderTexturePainter>("painter", dish.transform).gameObject.AddComponent<PaintCompleteChecker>();
             Quiet(w.transform);
         });
-        Player.RegisterPrefab("UIPrefab/Others/Finger", () =>
-        {
-            var finger = Kit.Wire(Kit.Node<FingerView>("Finger"));
-            Frames(finger.transform);
-            Quiet(finger.transform);
-            return finger.gameObject;
-        });
+        Kit.RegisterFinger();
     }
 
     // What the steps read beyond plain children: animations, buttons, sprites, drag triggers and the pan's trigger.

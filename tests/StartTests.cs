@@ -189,17 +189,7 @@ static class StartObjects
             Player.SetField(view, "_end", Kit.Node("end", view.transform, -300, -250));
             return view.gameObject;
         });
-        Player.RegisterPrefab("UIPrefab/Others/Finger", () =>
-        {
-            var finger = Kit.Node("Finger").AddComponent<FingerView>();
-            var frames = Kit.Node<FrameAnimation>("_animation", finger.transform);
-            frames.GetComponent<Image>().raycastTarget = false;
-            frames.gameObject.AddComponent<DynamicAsset>();
-            frames.SpriteUrl = new System.Collections.Generic.List<string> { "CCATS1073/UI/finger/1.png", "CCATS1073/UI/finger/2.png" };
-            Player.SetField(finger, "_animation", frames);
-            Player.SetField(finger, "_click", Kit.Node("_click", finger.transform));
-            return finger.gameObject;
-        });
+        Kit.RegisterFinger();
     }
 
     /// <summary>Loads a registered scene as the engine would and returns its view once opened.</summary>

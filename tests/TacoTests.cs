@@ -140,7 +140,7 @@ public class TacoTests : GameTest
     static void Register()
     {
         Kit.RegisterSceneManger();
-        WidgetKit.Finger();
+        Kit.RegisterFinger();
         WidgetKit.Progress();
         WidgetKit.Dec();
         Kit.RegisterView<EatWidget>(w => Kit.Get<List<Button>>(w, "_games")[0].name = "Taco");

@@ -54,7 +54,7 @@ public class WidgetTests : GameTest
     public void APickedCheeseReachesTheTacoStepButALockedOneDoesNot()
     {
         Kit.RegisterSceneManger();
-        WidgetKit.Finger();
+        Kit.RegisterFinger();
         WidgetKit.Dec();
         TacoMakeStep5 step = null;
         Player.Build(() =>
@@ -157,21 +157,6 @@ static class WidgetKit
             f.SpriteUrl.Add("frame" + i + ".png");
         }
         return f;
-    }
-
-    /// <summary>The hint finger; it never takes a tap.</summary>
-    public static void Finger()
-    {
-        Player.RegisterPrefab("UIPrefab/Others/Finger", () =>
-        {
-            var finger = Kit.Wire(Kit.Node<FingerView>("Finger"));
-            Frames(Kit.Get<FrameAnimation>(finger, "_animation"));
-            foreach (var g in finger.GetComponentsInChildren<Graphic>(true))
-            {
-                g.raycastTarget = false;
-            }
-            return finger.gameObject;
-        });
     }
 
     /// <summary>The progress bar widget.</summary>

@@ -58,7 +58,7 @@ public static class SetTimeout
     {
         for (int i = 0; i < _timers.Count; i++)
         {
-            if (!_timers[i].removed && _timers[i].fn.Equals(fn))
+            if (_timers[i].fn.Equals(fn))
             {
                 return true;
             }

@@ -28,9 +28,4 @@ public class TacoMakeScene : BaseScene
             ViewManager.Instance.OpenView<TacoView>();
         }
     }
-
-    public override void OnDestroy()
-    {
-        base.OnDestroy();
-    }
 }

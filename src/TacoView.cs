@@ -12,6 +12,9 @@ public class TacoView : BaseView
     [SerializeField] private Button _homeButton;
     [SerializeField] private LockedObj _locked;
 
+    /// <summary>
+    /// Set in the scene: only then does Open start the recipe (behind the lock).
+    /// </summary>
     public bool start;
     private bool gameIsStart;
     [SerializeField] private List<BaseStep> _steps = new List<BaseStep>();

@@ -46,19 +46,20 @@ public class TakePhotoWidget : BaseWidget
     /// </summary>
     private Texture2D capture()
     {
+        Camera mainCamera = Camera.main;
         // The photo area's corners on screen (corners 0 and 2: bottom left and top right).
         Vector3[] corners = new Vector3[4];
         _photoArea.GetWorldCorners(corners);
-        Vector3 min = Camera.main.WorldToScreenPoint(corners[0]);
-        Vector3 max = Camera.main.WorldToScreenPoint(corners[2]);
+        Vector3 min = mainCamera.WorldToScreenPoint(corners[0]);
+        Vector3 max = mainCamera.WorldToScreenPoint(corners[2]);
         int width = (int)Mathf.Abs(max.x - min.x);
         int height = (int)Mathf.Abs(max.y - min.y);
         Vector3 center = (min + max) / 2;
 
         RenderTexture rt = RenderTexture.GetTemporary(Screen.width, Screen.height, 16, RenderTextureFormat.ARGB32);
-        Camera.main.targetTexture = rt;
-        Camera.main.Render();
-        Camera.main.targetTexture = null;
+        mainCamera.targetTexture = rt;
+        mainCamera.Render();
+        mainCamera.targetTexture = null;
 
         Texture2D photo = new Texture2D(width, height, TextureFormat.ARGB32, false);
         RenderTexture.active = rt;

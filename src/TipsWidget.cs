@@ -71,7 +71,8 @@ public class TipsWidget : BaseWidget
     }
 
     /// <summary>
-    /// Both callbacks are dropped first, so a second tap during the close runs neither.
+    /// A second tap during the close is ignored (_isClosing). Both callbacks are dropped, so a
+    /// reopen without ShowTips runs neither.
     /// </summary>
     private void answer(CallBack callBack)
     {

@@ -241,32 +241,22 @@ public class UGUIDrag : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
     // The world box of this object's own collider, or of its rect when it has none.
     private void getBox(out Vector2 center, out Vector2 size)
     {
-        Vector3 scale = transform.lossyScale;
-        scale = new Vector3(Mathf.Abs(scale.x), Mathf.Abs(scale.y), Mathf.Abs(scale.z));
-        center = transform.position;
-        size = Vector2.zero;
         Collider2D own = GetComponent<Collider2D>();
-        RectTransform rect = transform as RectTransform;
         if (own != null)
         {
-            center = new Vector2(center.x + own.offset.x * transform.lossyScale.x, center.y + own.offset.y * transform.lossyScale.y);
+            Bounds bounds = own.bounds;
+            center = bounds.center;
+            size = bounds.size;
+            return;
         }
-        BoxCollider2D box = own as BoxCollider2D;
-        CircleCollider2D circle = own as CircleCollider2D;
-        if (box != null && (box.size.x != 0 || box.size.y != 0))
+        center = transform.position;
+        size = Vector2.zero;
+        RectTransform rect = transform as RectTransform;
+        if (rect != null)
         {
-            size = box.size;
+            Vector3 scale = transform.lossyScale;
+            size = new Vector2(rect.rect.width * Mathf.Abs(scale.x), rect.rect.height * Mathf.Abs(scale.y));
         }
-        else if (circle != null)
-        {
-            size = new Vector2(circle.radius * 2, circle.radius * 2);
-            scale.y = scale.x;
-        }
-        else if (rect != null)
-        {
-            size = new Vector2(rect.rect.width, rect.rect.height);
-        }
-        size = new Vector2(size.x * scale.x, size.y * scale.y);
     }
 
     private bool isOwn(Transform other)

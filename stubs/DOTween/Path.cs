@@ -42,11 +42,8 @@ namespace DG.Tweening.Plugins.Core.PathCore
             int i = 1;
             while (i < _dist.Count - 1 && _dist[i] < d) i++;
             float seg = _dist[i] - _dist[i - 1];
-            return Lerp(_pts[i - 1], _pts[i], seg > 0f ? (d - _dist[i - 1]) / seg : 1f);
+            return Vector3.LerpUnclamped(_pts[i - 1], _pts[i], seg > 0f ? (d - _dist[i - 1]) / seg : 1f);
         }
-
-        internal static Vector3 Lerp(Vector3 a, Vector3 b, float t) =>
-            new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
 
         private static Vector3 CatmullRom(Vector3 a, Vector3 b, Vector3 c, Vector3 d, float t)
         {

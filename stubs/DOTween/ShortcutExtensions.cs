@@ -79,7 +79,7 @@ namespace DG.Tweening
             Vector3 from = default;
             return Make<Vector3, Vector3, VectorOptions>(target, duration, () => from = get(), e =>
             {
-                var v = e >= 1f ? end : Path.Lerp(from, end, e);
+                var v = e >= 1f ? end : Vector3.LerpUnclamped(from, end, e);
                 if (snap) v = new Vector3((float)Math.Round(v.x), (float)Math.Round(v.y), (float)Math.Round(v.z));
                 set(v);
             });

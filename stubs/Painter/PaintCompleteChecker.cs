@@ -51,7 +51,7 @@ public class PaintCompleteChecker : MonoBehaviour
 
     private RectTransform Area
     {
-        get { return transform as RectTransform ?? GetComponent<RectTransform>(); }
+        get { return transform as RectTransform; }
     }
 
     /// <summary>Ends the current stroke.</summary>

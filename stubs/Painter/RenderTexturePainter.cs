@@ -21,14 +21,9 @@ public class RenderTexturePainter : MonoBehaviour
     public float brushScale = 1f;
 
     private readonly PaintGrid _grid = new PaintGrid();
-    private int _sortingOrder;
 
     /// <summary>Sorting order of the painted canvas.</summary>
-    public int sortingOrder
-    {
-        get { return _sortingOrder; }
-        set { _sortingOrder = value; }
-    }
+    public int sortingOrder { get; set; }
 
     /// <summary>Prepares the canvas for painting: the stroke starts afresh.</summary>
     public void Init()
@@ -68,7 +63,7 @@ public class RenderTexturePainter : MonoBehaviour
 
     private RectTransform Area
     {
-        get { return transform as RectTransform ?? GetComponent<RectTransform>(); }
+        get { return transform as RectTransform; }
     }
 
     /// <summary>Ends the current stroke.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Color and Rect value types, and the Space enum.
+// Stand-in for the Unity engine's Color, Rect and Bounds value types, and the Space enum.
 namespace UnityEngine
 {
     public partial struct Color
@@ -30,6 +30,14 @@ namespace UnityEngine
 
         public override string ToString() => string.Format(System.Globalization.CultureInfo.InvariantCulture,
             "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
+    }
+
+    public struct Bounds
+    {
+        public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
+
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; }
     }
 }
 

@@ -5,7 +5,7 @@ namespace UnityEngine
     {
         [field: SerializeField] public Vector2 size { get; set; }
 
-        internal Vector2 WorldSize()
+        internal override Vector2 WorldSize()
         {
             Vector2 sz = size;
             if (sz.x == 0f && sz.y == 0f && transform is RectTransform rt) sz = new Vector2(rt.rect.width, rt.rect.height);

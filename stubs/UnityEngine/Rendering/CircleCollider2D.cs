@@ -6,5 +6,7 @@ namespace UnityEngine
         [field: SerializeField] public float radius { get; set; } = 0.5f;
 
         internal float WorldRadius() { return radius * System.Math.Abs(transform.lossyScale.x); }
+
+        internal override Vector2 WorldSize() { return new Vector2(2 * WorldRadius(), 2 * WorldRadius()); }
     }
 }

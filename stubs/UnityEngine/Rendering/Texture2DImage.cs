@@ -6,12 +6,13 @@ namespace UnityEngine
 {
     public partial class Texture2D
     {
+        private static readonly byte[] PngSignature = { 137, 80, 78, 71, 13, 10, 26, 10 };
+
         /// <summary>Takes the width and height from a PNG's IHDR; false (size unchanged) for other data.</summary>
         public bool LoadImage(byte[] data)
         {
-            byte[] sig = { 137, 80, 78, 71, 13, 10, 26, 10 };
             if (data == null || data.Length < 24) return false;
-            for (int i = 0; i < 8; i++) if (data[i] != sig[i]) return false;
+            for (int i = 0; i < 8; i++) if (data[i] != PngSignature[i]) return false;
             width = ReadInt(data, 16);
             height = ReadInt(data, 20);
             return true;
@@ -24,7 +25,7 @@ namespace UnityEngine
         public byte[] EncodeToPNG()
         {
             MemoryStream png = new MemoryStream();
-            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
+            png.Write(PngSignature, 0, 8);
             byte[] ihdr = new byte[13];
             WriteInt(ihdr, 0, width);
             WriteInt(ihdr, 4, height);

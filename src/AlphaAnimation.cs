@@ -107,7 +107,7 @@ public class AlphaAnimation : BaseAnimation
                     progress = isFoward ? 0 : 1;
                     // Going forward, another segment follows while startIndex + 2 < count; with 4
                     // keys the pairs start at 0, 1 and 2.
-                    if (isFoward ? startIndex + 2 < count : startIndex > 1)
+                    if (isFoward ? startIndex + 2 < count : startIndex > 0)
                     {
                         startIndex += isFoward ? 1 : -1;
                     }
@@ -221,7 +221,7 @@ public class AlphaAnimation : BaseAnimation
                 if (isFoward ? progress >= 1 : progress <= 0)
                 {
                     progress = isFoward ? 0 : 1;
-                    if (isFoward ? startIndex + 2 < count : startIndex > 1)
+                    if (isFoward ? startIndex > 1 : startIndex + 1 < count)
                     {
                         startIndex += isFoward ? -1 : 1;
                     }
@@ -234,7 +234,7 @@ public class AlphaAnimation : BaseAnimation
                             if (isPingPong)
                             {
                                 isFoward = !isFoward;
-                                startIndex = isFoward ? count - 2 : 0;
+                                startIndex = isFoward ? count - 1 : 1;
                                 progress = isFoward ? 0 : 1;
                             }
                             else

@@ -90,7 +90,7 @@ public class AngleAnimation : BaseAnimation
                 if (isFoward ? progress >= 1 : progress <= 0)
                 {
                     progress = isFoward ? 0 : 1;
-                    if (isFoward ? startIndex + 2 < count : startIndex > 1)
+                    if (isFoward ? startIndex + 2 < count : startIndex > 0)
                     {
                         startIndex += isFoward ? 1 : -1;
                     }
@@ -194,7 +194,7 @@ public class AngleAnimation : BaseAnimation
                 if (isFoward ? progress >= 1 : progress <= 0)
                 {
                     progress = isFoward ? 0 : 1;
-                    if (isFoward ? startIndex + 2 < count : startIndex > 1)
+                    if (isFoward ? startIndex > 1 : startIndex + 1 < count)
                     {
                         startIndex += isFoward ? -1 : 1;
                     }
@@ -207,7 +207,7 @@ public class AngleAnimation : BaseAnimation
                             if (isPingPong)
                             {
                                 isFoward = !isFoward;
-                                startIndex = isFoward ? count - 2 : 0;
+                                startIndex = isFoward ? count - 1 : 1;
                                 progress = isFoward ? 0 : 1;
                             }
                             else

@@ -92,7 +92,7 @@ public class ImageFillAnimation : BaseAnimation
                 if (isFoward ? progress >= 1 : progress <= 0)
                 {
                     progress = isFoward ? 0 : 1;
-                    if (isFoward ? startIndex + 2 < count : startIndex > 1)
+                    if (isFoward ? startIndex + 2 < count : startIndex > 0)
                     {
                         startIndex += isFoward ? 1 : -1;
                     }

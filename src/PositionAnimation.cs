@@ -153,7 +153,7 @@ public class PositionAnimation : BaseAnimation
                 if (isFoward ? progress >= 1 : progress <= 0)
                 {
                     progress = isFoward ? 0 : 1;
-                    if (isFoward ? startIndex + 2 < count : startIndex > 1)
+                    if (isFoward ? startIndex + 2 < count : startIndex > 0)
                     {
                         startIndex += isFoward ? 1 : -1;
                     }
@@ -270,7 +270,7 @@ public class PositionAnimation : BaseAnimation
                 if (isFoward ? progress >= 1 : progress <= 0)
                 {
                     progress = isFoward ? 0 : 1;
-                    if (isFoward ? startIndex + 2 < count : startIndex > 1)
+                    if (isFoward ? startIndex > 1 : startIndex + 1 < count)
                     {
                         startIndex += isFoward ? -1 : 1;
                     }
@@ -283,7 +283,7 @@ public class PositionAnimation : BaseAnimation
                             if (isPingPong)
                             {
                                 isFoward = !isFoward;
-                                startIndex = isFoward ? count - 2 : 0;
+                                startIndex = isFoward ? count - 1 : 1;
                                 progress = isFoward ? 0 : 1;
                             }
                             else

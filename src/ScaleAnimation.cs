@@ -116,7 +116,7 @@ public class ScaleAnimation : BaseAnimation
                     progress = isFoward ? 0 : 1;
                     // Forward play moves on while another segment follows. With 4 sizes, segments
                     // start at 0, 1 and 2.
-                    if (isFoward ? startIndex + 2 < count : startIndex > 1)
+                    if (isFoward ? startIndex + 2 < count : startIndex > 0)
                     {
                         startIndex += isFoward ? 1 : -1;
                     }
@@ -221,7 +221,7 @@ public class ScaleAnimation : BaseAnimation
                 if (isFoward ? progress >= 1 : progress <= 0)
                 {
                     progress = isFoward ? 0 : 1;
-                    if (isFoward ? startIndex + 2 < count : startIndex > 1)
+                    if (isFoward ? startIndex > 1 : startIndex + 1 < count)
                     {
                         startIndex += isFoward ? -1 : 1;
                     }
@@ -231,7 +231,7 @@ public class ScaleAnimation : BaseAnimation
                         if (isPingPong)
                         {
                             isFoward = !isFoward;
-                            startIndex = isFoward ? count - 2 : 0;
+                            startIndex = isFoward ? count - 1 : 1;
                             progress = isFoward ? 0 : 1;
                         }
                         else

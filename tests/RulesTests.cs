@@ -8,7 +8,7 @@ using Object = UnityEngine.Object;
 
 /// <summary>
 /// The rules the jobs rest on: content locks (J17), the widget stack and views (J3), sprites loaded from
-/// StreamingAssets, audio channels and frame animations.
+/// StreamingAssets, audio channels, frame animations and the list animations' loops.
 /// </summary>
 public class RulesTests : GameTest
 {
@@ -296,6 +296,39 @@ public class RulesTests : GameTest
         egg.Play();
         Player.Run(2);
         Assert.Equal(2, ends);
+        Clean();
+    }
+
+    [Fact]
+    public void ALoopedPingPongOverThreeKeysPlaysEverySegmentBothWaysForwardAndReversed()
+    {
+        AlphaAnimation glow = null;
+        Player.Build(() =>
+        {
+            glow = Kit.Node<AlphaAnimation>("glow", Kit.Canvas());
+            glow.alphaList = new List<float> { 0, 0.5f, 1 };
+            glow.isLoop = glow.isPingPong = true;
+        });
+        foreach (bool reverse in new[] { false, true })
+        {
+            if (reverse) glow.PlayReverse(); else glow.Play();
+            var group = glow.GetComponent<CanvasGroup>();
+            var seen = new List<float> { group.alpha };
+            for (int i = 0; i < 50; i++)
+            {
+                Player.Frame();
+                seen.Add(group.alpha);
+            }
+            // 0.1 of a segment a frame: no frame moves the alpha more than 0.05.
+            for (int i = 1; i < seen.Count; i++)
+            {
+                Assert.True(Mathf.Abs(seen[i] - seen[i - 1]) < 0.051f, $"frame {i}: {seen[i - 1]} -> {seen[i]}");
+            }
+            float first = reverse ? 1 : 0;
+            int turn = seen.IndexOf(1 - first);
+            Assert.True(turn > 0);
+            Assert.Contains(first, seen.GetRange(turn, seen.Count - turn));
+        }
         Clean();
     }
 }

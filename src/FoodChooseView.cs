@@ -42,7 +42,6 @@ public class FoodChooseView : BaseView
     {
         base.Init();
         AudioManager.Instance.StopAll(false);
-        FingerView.Instance.Hide();
 
         _cookButton.gameObject.SetActive(false);
         _backButton.onClick.AddListener(backButtonClickHandler);
@@ -77,8 +76,9 @@ public class FoodChooseView : BaseView
         base.Open();
         AudioManager.Instance.PlayBgMusic(SoundConfig.BGMusic_Home, true, true);
 
-        // The swipe hint is shown once per install; the PlayerPrefs flag is written as soon as it
-        // appears.
+        // No finger is left over when the menu opens. The swipe hint is shown once per install; the
+        // PlayerPrefs flag is written as soon as it appears.
+        FingerView.Instance.Hide();
         if (PlayerPrefs.GetInt(AppConfigs.foodChooseFingerShow, 0) == 0)
         {
             FingerView.Instance.ShowFingerMove(_start.position, _end.position, -1, 1);

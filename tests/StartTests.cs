@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Reflection;
 using Bones2D;
 using UnityEngine;
@@ -118,6 +119,34 @@ public class StartTests : GameTest
         Assert.Equal(0f, Kit.Find("Taco").transform.parent.localEulerAngles.y, 1);
         Player.Tap(Kit.At(Kit.Find("Taco")));
         Assert.Equal(GameType.Taco, Singleton<GameModel>.Instance.Game);
+    }
+
+    [Fact]
+    public void TheMenusSwipeHintMovesOnTheFirstVisitUntilASwipeAndNeverShowsAgain()
+    {
+        var menu = StartObjects.Enter<FoodChooseView>("FoodChoose");
+        var finger = Kit.Find("FingerView");
+        Assert.NotNull(finger);
+        float from = Kit.Find("start").transform.position.x, to = Kit.Find("end").transform.position.x;
+        var xs = new List<float>();
+        for (int i = 0; i < 30; i++)
+        {
+            Player.Frame();
+            xs.Add(finger.transform.position.x);
+        }
+        Assert.True(finger.activeInHierarchy);
+        Assert.All(xs, x => Assert.InRange(x, to, from));
+        Assert.True(xs[29] < xs[0] - 100);
+
+        var corn = Kit.Find("Corn");
+        Player.Drag(Kit.At(corn), Kit.At(corn) + new Vector2(-400, 0));
+        Assert.False(finger.activeSelf);
+
+        SceneManager.LoadSceneAsync("FoodChoose");
+        Assert.True(Player.RunUntil(() => !menu && Object.FindObjectOfType<FoodChooseView>() != null, 2));
+        Player.Run(1);
+        Assert.Null(Kit.Find("FingerView"));
+        Assert.DoesNotContain(Player.Logs, l => l.StartsWith("Exception"));
     }
 }
 

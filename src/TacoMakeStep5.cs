@@ -195,7 +195,7 @@ public class TacoMakeStep5 : BaseStep
              nextButton.onClick.RemoveAllListeners();
              SetTimeout.add(0.3f, () =>
              {
-                 SendFinishMessage();
+                 GetComponent<TakePhotoSetting>().TakePhoto();
              }, true);
          });
     }

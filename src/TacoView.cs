@@ -4,8 +4,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Recipe view for the taco: runs the _steps list in order, driven by "GameFinishStep" events,
-/// and gates the start behind the lock. No taco step takes a photo, so GameModel.Picture is left
-/// as it is for EatWidget.
+/// and gates the start behind the lock. The last step's photo is GameModel.Picture for EatWidget.
 /// </summary>
 public class TacoView : BaseView
 {

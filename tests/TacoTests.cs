@@ -5,7 +5,7 @@ using Xunit;
 
 /// <summary>
 /// Making the taco: the menu's taco reaching its scene and view, the shell choice, frying with the
-/// clamp, the meat on the taco, the cheese and the eat widget at the end.
+/// clamp, the meat on the taco, the cheese, and the photo eaten in the eat widget at the end.
 /// </summary>
 public class TacoTests : GameTest
 {
@@ -118,7 +118,7 @@ public class TacoTests : GameTest
         Player.Build(TacoScene);
         Player.Frame();
         var steps = Kit.Get<List<BaseStep>>(ViewManager.Instance.GetView<TacoView>(), "_steps");
-        // Shell, rolling, frying and fillings, each played in the tests above, end as the steps end them.
+        // Shell 1 (the model's default), rolling, frying and fillings, each played in the tests above, end as the steps end them.
         for (int i = 0; i < 4; i++)
         {
             steps[i].SendFinishMessage();
@@ -132,7 +132,12 @@ public class TacoTests : GameTest
         Player.Tap(Kit.At(next));
 
         Assert.True(Player.RunUntil(() => Object.FindObjectOfType<EatWidget>() != null, 3));
-        Assert.True(Kit.Get<List<Button>>(Object.FindObjectOfType<EatWidget>(), "_games")[0].gameObject.activeSelf);
+        var taco = Kit.Get<List<Button>>(Object.FindObjectOfType<EatWidget>(), "_games")[0];
+        Assert.True(taco.gameObject.activeSelf);
+        // The step's photo, the size of the canvas, is the dish to eat.
+        var picture = Singleton<GameModel>.Instance.Picture;
+        Assert.Equal(new[] { 1920, 1080 }, new[] { picture.width, picture.height });
+        Assert.True(Player.RunUntil(() => taco.GetComponentInChildren<RenderTexturePainter>().sourceTexture == picture, 2));
         Assert.DoesNotContain(Player.Logs, l => l.StartsWith("Exception"));
     }
 
@@ -143,7 +148,12 @@ public class TacoTests : GameTest
         Kit.RegisterFinger();
         WidgetKit.Progress();
         WidgetKit.Dec();
-        Kit.RegisterView<EatWidget>(w => Kit.Get<List<Button>>(w, "_games")[0].name = "Taco");
+        Kit.RegisterView<EatWidget>(w =>
+        {
+            var taco = Kit.Get<List<Button>>(w, "_games")[0];
+            taco.name = "Taco";
+            Kit.Node<RenderTexturePainter>("painter", taco.transform).gameObject.AddComponent<PaintCompleteChecker>();
+        });
         Kit.RegisterView<TacoView>(v =>
         {
             v.start = true;

@@ -206,6 +206,8 @@ static class WidgetKit
         Kit.Get<RectTransform>(step, "_grinder").gameObject.AddComponent<Button>();
         Kit.Get<DynamicAsset>(step, "_grinderCheese").gameObject.AddComponent<PositionAnimation>();
         Kit.Get<Button>(step, "nextButton").transform.localPosition = new Vector3(700, -200, 0);
+        var photo = Kit.Wire(step.gameObject.AddComponent<TakePhotoSetting>(), ("_hideObjects", 0));
+        Player.SetField(photo.GetComponentInChildren<ScreenCapture>(), "referenceCanvas", null);
         return step;
     }
 }

@@ -8,7 +8,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// The pointer on dragged tools and listeners (issue 6), painting a surface (issue 7), and the platform's
+/// The pointer on dragged tools and listeners (issue 6) and as touches on the touch layer, painting a surface (issue 7), and the platform's
 /// purchase, video and interstitial services as the store, the locks and the scene changes use them (issue 8).
 /// </summary>
 public class InputAndServicesTests : GameTest
@@ -179,6 +179,42 @@ public class InputAndServicesTests : GameTest
         Stroke(Kit.At(tool), new Vector2(950, 540), new Vector2(980, 560), new Vector2(1700, 540), new Vector2(1800, 900));
         Assert.Equal(new[] { "True trigger_Pan", "False trigger_Pan" }, heard);
         Clean();
+    }
+
+    [Fact]
+    public void OnTheTouchLayerOneFingerMovesByItsStepsAndTwoFingersZoomApartAndRotateTurning()
+    {
+        Player.Build(() => Kit.Node<GlobalTouch>("touch", Kit.Canvas(), 0, 0, 1920, 1080));
+        var moves = new List<Vector2>();
+        var zooms = new List<float>();
+        var turns = new List<float>();
+        GlobalTouch.OnMove = d => moves.Add(d);
+        GlobalTouch.OnZoom = z => zooms.Add(z);
+        GlobalTouch.OnRotate = r => turns.Add(r);
+
+        Player.Drag(new Vector2(500, 500), new Vector2(800, 400));
+        moves.RemoveAll(d => d == Vector2.zero);
+        Assert.Equal(10, moves.Count);
+        Assert.All(moves, d => Assert.True(Vector2.Distance(d, new Vector2(30, -10)) < 0.01f, d.ToString()));
+
+        Player.MouseDown(new Vector2(900, 540));
+        Player.SecondFinger(new Vector2(1000, 540));
+        Player.Frame();
+        // 100 px further apart is a zoom of 1; a quarter turn of the second finger around the first is 90 * pi / 2.
+        Player.MouseMove(new Vector2(850, 540));
+        Player.SecondFinger(new Vector2(1050, 540));
+        Player.Frame();
+        Player.SecondFinger(new Vector2(850, 740));
+        Player.Frame();
+        Player.MouseUp();
+        Player.SecondFinger(null);
+        Player.Frame();
+
+        Assert.Equal(1f, Assert.Single(zooms), 3);
+        Assert.Equal(90 * Mathf.PI / 2, Assert.Single(turns), 3);
+        Assert.Equal(10, moves.Count);
+        GlobalTouch.OnMove = null;
+        GlobalTouch.OnZoom = GlobalTouch.OnRotate = null;
     }
 
     [Fact]

@@ -76,6 +76,8 @@ namespace UnityEngine
         public static void MouseMove(Vector2 screen) => Input.Move(screen);
         public static void MouseUp() => Input.Release();
         public static void PressKey(KeyCode key) => Input.Key(key);
+        // A second finger beside the pointer: puts it down at screen or moves it there; null lifts it.
+        public static void SecondFinger(Vector2? screen) => Input.Second(screen);
 
         public static void Tap(Vector2 screen)
         {

@@ -15,7 +15,8 @@ public class ParticleHelp : MonoBehaviour {
             gameObject.GetComponent<Particle2DSystem>().configValues.texture = textures[0];
 
         m_timer = 0f;
-        m_duration = gameObject.GetComponent<Particle2DSystem>().configValues.defaultDuration;
+        if (gameObject.GetComponent<Particle2DSystem>())
+            m_duration = gameObject.GetComponent<Particle2DSystem>().configValues.defaultDuration;
     }
 	
 	// Update is called once per frame

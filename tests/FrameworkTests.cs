@@ -107,6 +107,14 @@ public class FrameworkTests : GameTest
     }
 
     [Fact]
+    public void ParticleHelpStartsOnAnObjectWithoutAParticleSystem()
+    {
+        Player.Build(() => Kit.Node<ParticleHelp>("sparkle", Kit.Canvas()));
+        Player.Frame();
+        Assert.DoesNotContain(Player.Logs, l => l.StartsWith("Exception"));
+    }
+
+    [Fact]
     public void TweensStartedAfterKillAllInsideOnCompleteStillRunButDestroyedTargetsAreDropped()
     {
         Transform tool = null, other = null, gone = null;

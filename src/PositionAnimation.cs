@@ -26,7 +26,7 @@ public class PositionAnimation : BaseAnimation
                 }
                 else
                 {
-                    transform.localPosition = positionList[0];
+                    transform.position = positionList[0];
                 }
             }
 
@@ -42,7 +42,7 @@ public class PositionAnimation : BaseAnimation
             {
                 if (positionList.Count > 2 || (positionList.Count == 2 && positionList[0] != positionList[1]))
                 {
-                    StartCoroutine(PlayAnimation(DelayTime, DurationTime, Space.Self));
+                    StartCoroutine(PlayAnimation(DelayTime, DurationTime, space));
                 }
             }
         }
@@ -90,7 +90,7 @@ public class PositionAnimation : BaseAnimation
         }
         else
         {
-            transform.localPosition = positionList[0];
+            transform.position = positionList[0];
         }
 
         float speed = 0;
@@ -208,21 +208,28 @@ public class PositionAnimation : BaseAnimation
         {
             if (positionList.Count > 2 || (positionList.Count == 2 && positionList[0] != positionList[1]))
             {
-                StartCoroutine(PlayReverseAnimation(DelayTime, DurationTime, Space.Self));
+                StartCoroutine(PlayReverseAnimation(DelayTime, DurationTime, space));
             }
         }
     }
 
     IEnumerator PlayReverseAnimation(float delayTime, float time, Space space = Space.Self, float progress = 0)
     {
-        // Reverse starts from the last point; its first pose is always set through localPosition.
+        // Reverse starts from the last point.
         int startIndex = positionList.Count - 1;
         if (delayTime != 0)
         {
             yield return new WaitForSecondsRealtime(delayTime);
         }
 
-        transform.localPosition = positionList[positionList.Count - 1];
+        if (space == Space.Self)
+        {
+            transform.localPosition = positionList[positionList.Count - 1];
+        }
+        else
+        {
+            transform.position = positionList[positionList.Count - 1];
+        }
 
         float speed = 0;
         float spaceTime = 0.05f;

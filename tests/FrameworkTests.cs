@@ -107,6 +107,33 @@ public class FrameworkTests : GameTest
     }
 
     [Fact]
+    public void PositionAnimationInWorldSpacePlacesItsPointsInTheWorldOnStartPlayAndReverse()
+    {
+        PositionAnimation anim = null;
+        var start = new Vector3(960, 540, 0);
+        var end = new Vector3(1160, 640, 0);
+        Player.Build(() =>
+        {
+            anim = Kit.Node<PositionAnimation>("bowl", Kit.Node("table", Kit.Canvas(), 100, 50).transform);
+            anim.space = (Space)0; // the engine's Space.World
+            anim.isAutoPlay = true;
+            anim.DelayTime = 0.5f;
+            anim.positionList = new List<Vector3> { start, end };
+        });
+        bool finished = false;
+        anim.OnFinish = () => finished = true;
+
+        Player.Frame();
+        Assert.Equal(start, anim.transform.position);
+        Assert.True(Player.RunUntil(() => finished, 5));
+        Assert.Equal(end, anim.transform.position);
+        finished = false;
+        anim.PlayReverse();
+        Assert.True(Player.RunUntil(() => finished, 5));
+        Assert.Equal(start, anim.transform.position);
+    }
+
+    [Fact]
     public void ParticleHelpStartsOnAnObjectWithoutAParticleSystem()
     {
         Player.Build(() => Kit.Node<ParticleHelp>("sparkle", Kit.Canvas()));

@@ -153,9 +153,7 @@ public class AngleAnimation : BaseAnimation
         transform.transform.localEulerAngles = angleList[angleList.Count - 1];
 
         float speed = 0;
-        // This factor is 0.1 against 0.05 going forward, so with the same time and keys the
-        // reverse plays twice as fast.
-        float spaceTime = 0.1f;
+        float spaceTime = 0.05f;
         bool isFoward = true;
         int count = 0;
 

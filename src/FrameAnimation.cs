@@ -75,6 +75,8 @@ public class FrameAnimation : MonoBehaviour
 
     void SetSprite(int idx)
     {
+        if (FrameCount == 0)
+            return;
         // Update waits while this is set, so a slow load delays the next step instead of skipping
         // frames.
         isLoading = true;

@@ -20,13 +20,12 @@ public class CakeMakeDressDrag : MonoBehaviour {
     void Awake(){
         recTransform = GetComponent<RectTransform>();
 		canvas = ViewManager.Instance.ViewParent.GetComponent<Canvas>();
-        // Bounds mix world position with half of sizeDelta, so they match the local point below
-        // only if the area's units and pivot line up; moving _clickArea after Awake leaves them
-        // stale.
-        min_x = _clickArea.transform.position.x-(_clickArea.sizeDelta.x/2);
-        max_x = _clickArea.transform.position.x+(_clickArea.sizeDelta.x/2);
-        min_y = _clickArea.transform.position.y-(_clickArea.sizeDelta.y/2);
-        max_y = _clickArea.transform.position.y+(_clickArea.sizeDelta.y/2);
+        // Bounds are the area's own rect, in the same local space as the pointer point below;
+        // resizing _clickArea after Awake leaves them stale.
+        min_x = _clickArea.rect.xMin;
+        max_x = _clickArea.rect.xMax;
+        min_y = _clickArea.rect.yMin;
+        max_y = _clickArea.rect.yMax;
     }
 
     void Start()

@@ -53,12 +53,12 @@ public class CakeMakeStep10 : BaseStep
 		nextButton.onClick.AddListener(nextButtonClickHandler);
 		resetButton.onClick.AddListener(resetClickHandler);
 		_clickArea.GetComponent<Button>().onClick.AddListener(clickAreaClickHandler);
-		// Bounds are taken once, from the click area's world position and half its size, and later
-		// compared with points local to that same area.
-		min_x = _clickArea.transform.position.x - _clickArea.sizeDelta.x / 2;
-		max_x = _clickArea.transform.position.x + _clickArea.sizeDelta.x / 2;
-		min_y = _clickArea.transform.position.y - _clickArea.sizeDelta.y / 2;
-		max_y = _clickArea.transform.position.y + _clickArea.sizeDelta.y / 2;
+		// Bounds are taken once, from the click area's own rect, in the same local space as the
+		// tapped points they are compared with.
+		min_x = _clickArea.rect.xMin;
+		max_x = _clickArea.rect.xMax;
+		min_y = _clickArea.rect.yMin;
+		max_y = _clickArea.rect.yMax;
 	}
 
 	public override void Begin()

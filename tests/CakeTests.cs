@@ -56,12 +56,14 @@ public class CakeTests : GameTest
         Assert.DoesNotContain(Player.Logs, l => l.StartsWith("Exception"));
     }
 
-    [Fact]
-    public void OnACameraCanvasTapsOnTheCakePlaceTheChosenDecorationAndNextsPhotoOpensEatWidget()
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void OnEitherCanvasTapsOnTheCakePlaceTheChosenDecorationAndNextsPhotoOpensEatWidget(bool camera)
     {
         Singleton<GameModel>.Instance.Game = GameType.Cake;
         WidgetKit.Dec();
-        var steps = CakeKit.Scene(false, true);
+        var steps = CakeKit.Scene(false, camera);
         for (int i = 0; i < 9; i++)
         {
             steps[i].SendFinishMessage();
@@ -69,8 +71,7 @@ public class CakeTests : GameTest
         var step = steps[9];
         Player.Tap(Kit.At(WidgetKit.Items(13)["1"]));
 
-        // The step bounds taps by the area's world position ± half its size, against points local to the area:
-        // these agree on a camera canvas, whose world units are small around the origin.
+        // The step bounds taps by the area's own rect, in the area's local space, whatever the canvas's world units.
         var area = Kit.Get<RectTransform>(step, "_clickArea");
         foreach (var offset in new[] { new Vector2(-200, 80), new Vector2(150, -60) })
         {
@@ -80,6 +81,14 @@ public class CakeTests : GameTest
         Assert.Equal(2, area.childCount);
         Assert.True(Vector2.Distance(new Vector2(150, -60), area.GetChild(1).localPosition) < 0.5f);
         Assert.Equal("DALNEREL/UI/cake/6/dec1.png", area.GetChild(1).GetComponent<DynamicAsset>().url);
+
+        // A placed decoration dragged with CakeMakeDressDrag follows the pointer inside the area.
+        var placed = area.GetChild(1).gameObject;
+        placed.GetComponent<Image>().raycastTarget = true;
+        Player.Build(() => Player.SetField(placed.AddComponent<CakeMakeDressDrag>(), "_clickArea", area));
+        Player.Frame();
+        Player.Drag(Kit.At(area) + new Vector2(150, -60), Kit.At(area) + new Vector2(100, 50));
+        Assert.True(Vector2.Distance(new Vector2(100, 50), ((RectTransform)placed.transform).anchoredPosition) < 0.5f);
         Player.Tap(Kit.At(Kit.Get<Button>(step, "nextButton")));
 
         Assert.True(Player.RunUntil(() => WidgetManager.GetWidget<EatWidget>() != null, 3));

@@ -39,6 +39,7 @@ public class CakeMakeStep4 : BaseStep
     private bool usingBlender;
     private bool playStartSound;
     private bool isBlending;
+    private IEnumerator blending;
     private Vector3 position = Vector3.one;
 
     public override void Init()
@@ -316,7 +317,14 @@ public class CakeMakeStep4 : BaseStep
             _mixture.GetComponent<ScaleAnimation>().Play();
         }
         AudioManager.Instance.PlayMusic(SoundConfig.Sound_LiquidMixing, 1f, true, false, true);
-        StartCoroutine(blendingMaterials());
+        // A run let go within its first 0.1 s never saw isBlending turn false, so it is stopped
+        // here; otherwise two runs would stir at once and finish twice.
+        if (blending != null)
+        {
+            StopCoroutine(blending);
+        }
+        blending = blendingMaterials();
+        StartCoroutine(blending);
     }
 
     private IEnumerator blendingMaterials()

@@ -137,20 +137,7 @@ public class CakeTests : GameTest
     [Fact]
     public void StirringFillsTheBarOnlyWhileTheBlenderMovesInTheMixAndFinishesStepFour()
     {
-        var step = CakeKit.Step<CakeMakeStep4>(3, s =>
-        {
-            Kit.Get<RectTransform>(s, "_materials").gameObject.AddComponent<ScaleAnimation>().scaleList = CakeKit.Pulse();
-            Kit.Get<DynamicAsset>(s, "_mixture").gameObject.AddComponent<ScaleAnimation>().scaleList = CakeKit.Pulse();
-            foreach (var tool in new[] { "_shellBreaking", "_blenderHand" })
-            {
-                var drag = Kit.Get<UGUIDrag>(s, tool);
-                drag.gameObject.AddComponent<DragTrigger>();
-                drag.gameObject.AddComponent<DynamicAsset>();
-            }
-            Kit.Get<UGUIDrag>(s, "_shellBreaking").gameObject.AddComponent<FrameAnimation>();
-            CakeKit.Trigger(Kit.Get<GameObject>(s, "_triggerBowl"), "trigger_bowl", 100, -60, 300, 200);
-            CakeKit.Trigger(Kit.Get<GameObject>(s, "_triggerMix"), "trigger_mix", 100, -60, 300, 200);
-        });
+        var step = CakeKit.MixStep();
         int finished = -1;
         Messenger.AddListener<int>("GameFinishStep", s => finished = s);
         Player.Run(1.2f);
@@ -174,6 +161,37 @@ public class CakeTests : GameTest
 
         Assert.Equal(0, model.Progress);
         Assert.True(Player.RunUntil(() => finished == 3, 4));
+        Assert.DoesNotContain(Player.Logs, l => l.StartsWith("Exception"));
+    }
+
+    [Theory]
+    [InlineData("_shellBreaking")]
+    [InlineData("_blenderHand")]
+    public void AToolLetGoAndTakenBackAtOnceStirsInOneRunAndFinishesStepFourOnce(string tool)
+    {
+        var step = CakeKit.MixStep();
+        var finished = new List<int>();
+        Messenger.AddListener<int>("GameFinishStep", s => finished.Add(s));
+        Player.Run(1.2f);
+        var drag = Kit.Get<UGUIDrag>(step, tool);
+        Player.Drag(Kit.At(drag), Kit.At(Kit.Get<GameObject>(step, "_triggerBowl")));
+        Player.Run(0.6f);
+
+        // Let go within the stirring run's first 0.1 s, then stirred again: that run is stopped before the next starts.
+        Vector2 at = Kit.At(drag);
+        Player.MouseDown(at);
+        Player.Frame();
+        CakeKit.Stir(at, 0.05f);
+        Player.MouseUp();
+        Player.Frame();
+        Player.MouseDown(at);
+        Player.Frame();
+        CakeKit.Stir(at, 5);
+        Assert.InRange(Singleton<GameModel>.Instance.Progress, 0.12f, 0.16f);
+        CakeKit.Stir(at, 30);
+        Player.MouseUp();
+        Player.Run(4);
+        Assert.Equal(new List<int> { 3 }, finished);
         Assert.DoesNotContain(Player.Logs, l => l.StartsWith("Exception"));
     }
 
@@ -284,6 +302,25 @@ static class CakeKit
         });
         step.Begin();
         return step;
+    }
+
+    /// <summary>Step 4 begun: both tools take the pointer and drag with a DragTrigger, the bowl and mix triggers overlap.</summary>
+    public static CakeMakeStep4 MixStep()
+    {
+        return Step<CakeMakeStep4>(3, s =>
+        {
+            Kit.Get<RectTransform>(s, "_materials").gameObject.AddComponent<ScaleAnimation>().scaleList = Pulse();
+            Kit.Get<DynamicAsset>(s, "_mixture").gameObject.AddComponent<ScaleAnimation>().scaleList = Pulse();
+            foreach (var tool in new[] { "_shellBreaking", "_blenderHand" })
+            {
+                var drag = Kit.Get<UGUIDrag>(s, tool);
+                drag.gameObject.AddComponent<DragTrigger>();
+                drag.gameObject.AddComponent<DynamicAsset>();
+            }
+            Kit.Get<UGUIDrag>(s, "_shellBreaking").gameObject.AddComponent<FrameAnimation>();
+            Trigger(Kit.Get<GameObject>(s, "_triggerBowl"), "trigger_bowl", 100, -60, 300, 200);
+            Trigger(Kit.Get<GameObject>(s, "_triggerMix"), "trigger_mix", 100, -60, 300, 200);
+        }, "_shellBreaking");
     }
 
     /// <summary>A trigger collider named as the step's code expects, placed in its step.</summary>

@@ -274,14 +274,18 @@ public class CakeMakeStep9 : BaseStep {
                         // Update skips painting until the texture callback clears this flag.
                         isLoading = true;
                         string path = frostingPath + chooseIndex + ".png";
+                        // The texture goes to this area's painter, even if the drag has entered
+                        // another area by the time it has loaded.
+                        RenderTexturePainter painter = _paintCanvas;
+                        PaintCompleteChecker checker = _checker;
                         ResManager.Instance.LoadTexture2DFromStreamingAsset(path, (Texture2D obj) =>
                         {
                             // A newly loaded texture lets the finish sound play again.
                             playFinishSound = false;
-                            _paintCanvas.sourceTexture = obj;
-                            _checker.SetDataByTexture((Texture2D)_paintCanvas.sourceTexture, _paintCanvas.penTex, _paintCanvas.brushScale, 10);
+                            painter.sourceTexture = obj;
+                            checker.SetDataByTexture((Texture2D)painter.sourceTexture, painter.penTex, painter.brushScale, 10);
                             isLoading = false;
-                            _checker.transform.parent.gameObject.SetActive(true);
+                            checker.transform.parent.gameObject.SetActive(true);
                             Singleton<GameModel>.Instance.Progress = 0;
                         });
                         // The area counts as done for judgeAllFinish as soon as it is assigned,

@@ -355,7 +355,7 @@ public class CakeMakeStep1 : BaseStep
                         break;
                     case "bakingPowder":
                         if (_spoonForBakingPowder.GetComponent<Button>().enabled)
-                            FingerView.Instance.ShowFinger(_bakingPowder.position);
+                            FingerView.Instance.ShowFinger(_spoonForBakingPowder.transform.position);
                         break;
                     case "milk":
                         if (_milk.GetComponent<Button>().enabled)

@@ -237,8 +237,8 @@ public class CakeMakeStep8 : BaseStep
                 _spoonForCream.enabled = true;
                 _spoonForCream.GetComponent<Image>().enabled = true;
                 // index is already 1 here, because mouldsExitAnimation advanced it after the first
-                // mould left.
-                FingerView.Instance.ShowFingerMove(_spoonForCream.transform.position, _triggers[index].transform.position);
+                // mould left, so the layer to cream is index - 1.
+                FingerView.Instance.ShowFingerMove(_spoonForCream.transform.position, _triggers[index - 1].transform.position);
             });
         });
     }

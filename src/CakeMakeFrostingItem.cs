@@ -92,7 +92,7 @@ public class CakeMakeFrostingItem : MonoBehaviour
                 Destroy(canvas);
             }
             _clickItem.gameObject.SetActive(true);
-            _dragItem.transform.localPosition = new Vector3(-53, -98, 0);
+            _dragItem.transform.localPosition = backPosition;
             _dragItem.transform.localEulerAngles = Vector3.zero;
             _clickItem.GetComponent<Button>().enabled = true;
             _dragItem.GetComponent<UGUIDrag>().enabled = false;

@@ -26,15 +26,21 @@ public class CornMakeStep3 : BaseStep
         private int index;
 
         #region implemented abstract members of Step
-        /// <summary>
-        /// Listens for the move-away event sent when the roasting step ends.
-        /// </summary>
         protected override void Start()
         {
                 base.Start();
-                Messenger.AddListener("CornMakeMoveGridiron", moveGridiron);
                 _grillButton.onClick.AddListener(grillButtonClickHandler);
                 _igniterButton.onClick.AddListener(igniterButtonClickHandler);
+        }
+
+        /// <summary>
+        /// Listens for the move-away event sent when the roasting step ends, each time the step is
+        /// shown, as OnDisable stops it.
+        /// </summary>
+        protected override void OnEnable()
+        {
+                base.OnEnable();
+                Messenger.AddListener("CornMakeMoveGridiron", moveGridiron);
         }
 
         public override void Begin()
@@ -44,8 +50,8 @@ public class CornMakeStep3 : BaseStep
         }
 
         /// <summary>
-        /// Puts back the sibling order and the grill button state so the step starts again as it
-        /// did the first time.
+        /// Puts back the sibling order and the grill and igniter button states so the step starts
+        /// again as it did the first time.
         /// </summary>
         protected override void OnDisable() 
         {
@@ -53,6 +59,7 @@ public class CornMakeStep3 : BaseStep
                 // The desk was raised to draw on top during this step; it goes back to the bottom.
                 _desk.SetAsFirstSibling();
                 _grillButton.enabled = true;
+                _igniterButton.enabled = true;
                 _grillButton.GetComponent<Image>().raycastTarget = true;
                 Messenger.RemoveListener("CornMakeMoveGridiron", moveGridiron);
         }
@@ -100,8 +107,10 @@ public class CornMakeStep3 : BaseStep
         }
 
         private void igniterButtonClickHandler() {
-                // Restarts the flame count from the first entry on every ignition tap.
+                // Restarts the flame count from the first entry; the button is turned off so a
+                // second tap cannot start a second chain of flames.
                 index = 0;
+                _igniterButton.enabled = false;
                 FingerView.Instance.Hide();
                 AudioManager.Instance.PlaySoundEffect(SoundConfig.Sound_LightCandle);
                 _lighter.gameObject.transform.GetChild(0).gameObject.SetActive(true);

@@ -97,6 +97,48 @@ public class CornTests : GameTest
         Assert.True(WidgetManager.GetWidget("EatWidget").gameObject.activeSelf);
         Assert.DoesNotContain(Player.Logs, l => l.StartsWith("Exception"));
     }
+
+    [Fact]
+    public void TheLightingStepLightsOnceForATappedTwiceIgniterAndStillSendsTheGrillAwayWhenPlayedAgain()
+    {
+        Kit.RegisterFinger();
+        CornMakeStep3 step = null;
+        Player.Build(() =>
+        {
+            var canvas = Kit.Canvas();
+            ViewManager.Instance.Init(canvas);
+            step = Kit.Wire(Kit.Node<CornMakeStep3>("step3", canvas, 0, 0, 1920, 1080));
+            step.StepNumber = 2;
+            Kit.Node("fire", Kit.Get<RectTransform>(step, "_lighter"));
+            step.gameObject.SetActive(false);
+        });
+        var finished = new List<int>();
+        Messenger.AddListener<int>("GameFinishStep", s => finished.Add(s));
+        var igniter = Kit.Get<Button>(step, "_igniterButton");
+        var gridiron = Kit.Get<RectTransform>(step, "_gridiron");
+
+        // The igniter tapped again while the flames appear lights them once and finishes once.
+        step.Begin();
+        Player.Run(2);
+        Player.Click(Kit.Get<Button>(step, "_grillButton"));
+        Player.Run(2);
+        Player.Click(igniter);
+        Player.Run(0.2f);
+        Player.Click(igniter);
+        Player.Run(4);
+        Assert.Equal(new[] { 2 }, finished);
+        Assert.DoesNotContain(Player.Logs, l => l.StartsWith("Exception"));
+
+        // Played again, the step takes the igniter and hears the roast's end.
+        step.gameObject.SetActive(false);
+        step.Begin();
+        Assert.True(igniter.enabled);
+        Player.Run(2);
+        Messenger.DispatchEvent(CornMakeModel.MOVE_GRIDIRON);
+        Player.Run(1);
+        Assert.Equal(new Vector3(-959, -193, 0), gridiron.localPosition);
+        Assert.DoesNotContain(Player.Logs, l => l.StartsWith("Exception"));
+    }
 }
 
 /// <summary>

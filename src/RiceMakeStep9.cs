@@ -49,6 +49,11 @@ public class RiceMakeStep9 : BaseStep
     private float time;
 
     /// <summary>
+    /// The running stir loop, stopped before another one starts.
+    /// </summary>
+    private Coroutine mixing;
+
+    /// <summary>
     /// Offsets for the spatula's first child: shown when stirring, hidden otherwise.
     /// </summary>
     private Vector3 _maskIn = new Vector3(-106, 106, 0);
@@ -209,7 +214,11 @@ public class RiceMakeStep9 : BaseStep
                     AudioManager.Instance.PlaySoundEffect(SoundConfig.VO_Keep_stirring_until_its_even);
                 }
                 //播放动效
-                StartCoroutine(liquiMix());
+                if (mixing != null)
+                {
+                    StopCoroutine(mixing);
+                }
+                mixing = StartCoroutine(liquiMix());
             }
             else
             {

@@ -85,6 +85,37 @@ public class RiceTests : GameTest
         Assert.DoesNotContain(Player.Logs, l => l.StartsWith("Exception"));
     }
 
+    [Fact]
+    public void TheSoupIsStirredByOneLoopWhenTheSpatulaLeavesAndComesBackAtOnce()
+    {
+        OpenRice();
+        var finished = new List<int>();
+        Messenger.AddListener<int>("GameFinishStep", step => finished.Add(step));
+        for (int i = 0; i < 8; i++)
+        {
+            Play(i);
+        }
+        var s = steps[8];
+        var spatula = Kit.Get<UGUIDrag>(s, "_spatula");
+        Tap(s, "_soupButton");
+        Assert.True(Player.RunUntil(() => spatula.GetComponent<Image>().raycastTarget, 20));
+        var home = Kit.At(spatula);
+        var pan = Kit.At(s.transform.Find("trigger_Pan"));
+        Player.MouseDown(home);
+        Player.Frame();
+        Player.MouseMove(pan);
+        Player.Frame();
+        Player.MouseMove(home);
+        Player.Frame();
+        Player.MouseMove(pan);
+        float entered = Player.Time;
+        Assert.True(Player.RunUntil(() => Current == 9, 20));
+        Assert.True(Player.Time - entered > 5);
+        Player.Run(1);
+        Assert.Single(finished, 8);
+        Assert.DoesNotContain(Player.Logs, l => l.StartsWith("Exception"));
+    }
+
     // Loads the rice scene as the game does: RiceMakeScene (start on) on the canvas opens RiceView.
     void OpenRice()
     {

@@ -201,6 +201,13 @@ namespace UnityEngine
                 if (co.owner == owner && (routine == null || co.routine == routine)) co.done = true;
         }
 
+        // Stops the coroutine StartCoroutine returned, if this behaviour started it; null throws, as in Unity.
+        internal static void StopCoroutine(MonoBehaviour owner, Coroutine routine)
+        {
+            if (routine == null) throw new NullReferenceException("routine is null");
+            if (routine.owner == owner) routine.done = true;
+        }
+
         // Runs the coroutine up to its next yield; nested IEnumerators run inside it.
         static void Step(Coroutine co)
         {

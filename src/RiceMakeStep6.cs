@@ -47,6 +47,7 @@ public class RiceMakeStep6 : BaseStep
         };
         // The button is enabled only after the slide-in path ends, so a tap during the one-second
         // slide cannot start the tilt early.
+        _chiliButton.enabled = false;
         _chiliButton.transform.DOLocalPath(paths, 1).OnComplete(() => {
             _chiliButton.enabled = true;
             FingerView.Instance.ShowFinger(_chiliButton.transform.position);

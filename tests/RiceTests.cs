@@ -86,6 +86,21 @@ public class RiceTests : GameTest
     }
 
     [Fact]
+    public void TheChiliBottleTakesNoTapWhileItSlidesIn()
+    {
+        OpenRice();
+        for (int i = 0; i < 5; i++)
+        {
+            Play(i);
+        }
+        Player.Frame();
+        var chili = Kit.Get<Button>(steps[5], "_chiliButton");
+        Assert.False(Player.Click(chili));
+        Play(5);
+        Assert.DoesNotContain(Player.Logs, l => l.StartsWith("Exception"));
+    }
+
+    [Fact]
     public void TheSoupIsStirredByOneLoopWhenTheSpatulaLeavesAndComesBackAtOnce()
     {
         OpenRice();

@@ -17,6 +17,7 @@ public class RiceMakeStep14:BaseStep
 		// Clearing listeners first keeps a repeated Init from adding a second photo handler.
 		_nextButton.onClick.RemoveAllListeners ();
 		_nextButton.gameObject.SetActive (true);
+		_nextButton.enabled = true;
 		_bg.SetAsLastSibling ();
 		_bg.gameObject.SetActive (true);
 		_nextButton.onClick.AddListener (nextButtonClickHandler);

@@ -131,6 +131,19 @@ public class RiceTests : GameTest
         Assert.DoesNotContain(Player.Logs, l => l.StartsWith("Exception"));
     }
 
+    [Fact]
+    public void ThePhotoButtonTakesATapAgainWhenTheLastStepIsInitialisedAgain()
+    {
+        OpenRice();
+        steps[13].Begin();
+        Player.Frame();
+        var next = Kit.Get<Button>(steps[13], "_nextButton");
+        Assert.True(Player.Click(next));
+        Assert.False(Player.Click(next));
+        steps[13].Init();
+        Assert.True(Player.Click(next));
+    }
+
     // Loads the rice scene as the game does: RiceMakeScene (start on) on the canvas opens RiceView.
     void OpenRice()
     {

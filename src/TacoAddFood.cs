@@ -24,7 +24,7 @@ public class TacoAddFood : MonoBehaviour
     private CallBack call;
 
     private int ChooseIndex;
-    void Start()
+    void OnEnable()
     {
 
         _materialsDrag.StartDrag.AddListener(dragBegin);
@@ -267,8 +267,8 @@ public class TacoAddFood : MonoBehaviour
     /// </summary>
     private void OnDisable()
     {
-        // Listeners are removed on disable but added only in Start, which runs once, so a disabled
-        // and re-enabled slot stays unsubscribed.
+        // Listeners are removed on disable and added again in OnEnable, so a re-enabled slot hears
+        // its drags again.
         _materialsDrag.StartDrag.RemoveListener(dragBegin);
 
         _materialsDrag.EndDrag.RemoveListener(dragEnd);

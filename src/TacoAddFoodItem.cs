@@ -22,7 +22,7 @@ public class TacoAddFoodItem : MonoBehaviour
 	CallBack loadCall = null;
 	CallBack call=null;
 	int ChooseIndex;
-	void Start()
+	void OnEnable()
         {
 		        //salad拖拽开始的事件
 		        _materialsDrag.OnBeginDragAction+=dragBegin;
@@ -256,8 +256,8 @@ public class TacoAddFoodItem : MonoBehaviour
 	        }
 	}
 	/// <summary>
-	/// Handlers are removed on disable but only added in Start, so enabling again does not
-	/// subscribe them a second time.
+	/// Handlers are removed on disable and added again in OnEnable, so a re-enabled slot hears its
+	/// drags and messages again.
 	/// </summary>
 	void OnDisable()
 	{

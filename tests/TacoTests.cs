@@ -111,6 +111,46 @@ public class TacoTests : GameTest
     }
 
     [Fact]
+    public void FoodSlotsHiddenAndShownAgainStillHearTheirDrags()
+    {
+        Register();
+        TacoMakeStep4 step = null;
+        TacoAddFoodItem item = null;
+        Player.Build(() =>
+        {
+            var canvas = Kit.Canvas();
+            ViewManager.Instance.Init(canvas);
+            step = Step4(canvas);
+            item = Kit.Wire(Kit.Node<TacoAddFoodItem>("item", canvas, -600, -300));
+            item._materialsDrag.gameObject.AddComponent<DynamicAsset>();
+            Kit.Get<DynamicAsset>(item, "_materials").GetComponent<Image>().raycastTarget = false;
+            Kit.Get<LockedObj>(item, "_lockedObj").gameObject.AddComponent<Button>();
+        });
+        step.Begin();
+        var grid = Kit.Get<RectTransform>(step, "grid");
+        Assert.True(Player.RunUntil(() => grid.childCount == 10, 10));
+        Player.Run(0.7f);
+        item.InitMeatDrag(3);
+        item.EnableDrag();
+        // The grid's panel and the other slot are hidden and shown again.
+        foreach (var slot in new GameObject[] { grid.gameObject, item.gameObject })
+        {
+            slot.SetActive(false);
+            slot.SetActive(true);
+        }
+
+        // A meat dropped short of the taco goes back to its slot.
+        var meat = grid.Find("1").GetComponent<TacoAddFood>();
+        Player.Drag(Kit.At(meat._materialsDrag), new Vector2(300, 300));
+        Player.Run(0.5f);
+        Assert.Equal(new Vector3(12.329f, 78.98f, 0), meat._materialsDrag.transform.localPosition);
+        // The other slot kind marks the food it drags.
+        Player.Drag(Kit.At(item._materialsDrag), new Vector2(300, 300));
+        Assert.Equal(3, Singleton<GameModel>.Instance.DragIndex);
+        Assert.DoesNotContain(Player.Logs, l => l.StartsWith("Exception"));
+    }
+
+    [Fact]
     public void AfterTheCheeseTheTacoViewOpensTheEatWidget()
     {
         Register();

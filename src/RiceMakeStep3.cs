@@ -207,6 +207,9 @@ public class RiceMakeStep3 : BaseStep {
                         if (_beefRotation.z >= 60)
                         {//如果第一阶段的图片转动60度
                             _currentState++;
+                            // The turn starts again from 0 at once, so each stage is counted
+                            // once even while its image is still loading.
+                            _beefRotation.z = 0;
                             // Reaching 5 loads no image. Progress is then expected to be at least
                             // 1, which leads into the finished branch.
                             if (_currentState < 5)

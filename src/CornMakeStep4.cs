@@ -71,7 +71,7 @@ public class CornMakeStep4 : BaseStep
                                         AudioManager.Instance.PlaySoundEffect(SoundConfig.Sound_Ding);
                                         isStoop = true;
                                         SetTimeout.remove(showFireEffect);
-                                        showFireEffect();
+                                        _fireEffect.gameObject.SetActive(false);
                                         // Hides the cob 1.5 seconds after the ding and finishes
                                         // the step a second later, so the grill starts moving
                                         // before the next step.

@@ -235,9 +235,10 @@ public class CornMakeStep5 : BaseStep
     private void finishMeyo()
     {
         _nextButton.enabled = false;
+        _brush.enabled = false;
         // The delay lets the current brush stroke and the audio settle before the brush is hidden
-        // and the next topping is brought in. Once the button is disabled, a second click can't
-        // schedule this twice.
+        // and the next topping is brought in. Once the button and the brush are disabled, a second
+        // click or brush release can't schedule this twice.
         SetTimeout.add(0.5f, new CallBack(()=> {
             _nextButton.gameObject.SetActive(false);
             _brush.gameObject.SetActive(false);

@@ -38,8 +38,8 @@ public class RiceMakeStep9 : BaseStep
     [SerializeField]
     private DynamicAsset _materialsState;  //状E图片
     /// <summary>
-    /// Set by the "UguiDragTrigger" message; true while the spatula is reported inside the pan
-    /// trigger.
+    /// Set by the "UguiDragTrigger" message and cleared when the spatula is let go; true while the
+    /// spatula is reported inside the pan trigger.
     /// </summary>
     private bool fry = false;
 
@@ -177,7 +177,9 @@ public class RiceMakeStep9 : BaseStep
 
     private void dragEnd(UGUIDrag g, UnityEngine.EventSystems.PointerEventData b)
     {
-        // Letting go always hides the stir visual and returns both material images to scale 1.
+        // Letting go ends the stirring, hides the stir visual and returns both material images to
+        // scale 1.
+        fry = false;
         _spatula.transform.GetChild(0).GetComponent<RectTransform>().anchoredPosition3D = _maskOut;
         _materials.GetComponent<ScaleAnimation>().Stop();
         _materialsState.GetComponent<ScaleAnimation>().Stop();

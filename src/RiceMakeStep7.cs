@@ -74,7 +74,7 @@ public class RiceMakeStep7 : BaseStep
             // The bowl sprite changes at 2 s and the pour ends at 3 s; both times count from the
             // end of the rotation, so the swap comes one second before the bowl hides.
             SetTimeout.add(2f, new CallBack(() =>{
-                _bowlCorn.url = "UI/rice/3/corn2.png";
+                _bowlCorn.url = "CCATS1073/UI/rice/3/corn2.png";
                 _bowlCorn.LoadSprite();
             }), true);
 

@@ -26,6 +26,7 @@ public class TacoMakeStep5 : BaseStep
     private int chooseIndex;
     private bool isFinish = false;//是否拖拽乳酪动画完成
     private float time;
+    private Coroutine addCheese;//the cheese run in progress
     private Queue<GameObject> cheeseList = new Queue<GameObject>();
     private Vector3 movePosition = Vector3.zero;
     private Vector3 randomRotation = Vector3.zero;
@@ -166,9 +167,12 @@ public class TacoMakeStep5 : BaseStep
         AudioManager.Instance.PlayMusic(SoundConfig.Sound_Rubbing);
         FingerView.Instance.Hide();
         _grinderCheese.GetComponent<PositionAnimation>().Play();
-        // Each tap starts another coroutine; all of them share the time field, so a new tap resets
-        // the one-second run.
-        StartCoroutine(StartAddCheese());
+        // A new tap stops the running coroutine and starts the one-second run again.
+        if (addCheese != null)
+        {
+            StopCoroutine(addCheese);
+        }
+        addCheese = StartCoroutine(StartAddCheese());
     }
 
     /// <summary>
@@ -179,7 +183,10 @@ public class TacoMakeStep5 : BaseStep
     {
         nextButton.gameObject.SetActive(status);
         nextButton.transform.localScale = Vector3.one;
-        StopCoroutine(StartAddCheese());
+        if (addCheese != null)
+        {
+            StopCoroutine(addCheese);
+        }
     }
 
     /// <summary>

@@ -96,9 +96,9 @@ public class CornMakeView : BaseView
             _steps[Singleton<GameModel>.Instance.CurrentStep].ReShow();
         }
         // Images for the next step are loaded ahead of time.
-        if (_steps.Count > 1)
+        if (Singleton<GameModel>.Instance.CurrentStep + 1 < _steps.Count)
         {
-            _steps[1].LoadAllImages();
+            _steps[Singleton<GameModel>.Instance.CurrentStep + 1].LoadAllImages();
         }
     }
 

@@ -99,10 +99,10 @@ public class RiceView : BaseView
             _steps[Singleton<GameModel>.Instance.CurrentStep].ReShow();
         }
 
-        if (_steps.Count > 1)
+        if (Singleton<GameModel>.Instance.CurrentStep + 1 < _steps.Count)
         {
             // Loads images one step ahead so the next step is ready when it begins.
-            _steps[1].LoadAllImages();
+            _steps[Singleton<GameModel>.Instance.CurrentStep + 1].LoadAllImages();
         }
     }
 

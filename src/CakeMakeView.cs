@@ -111,9 +111,9 @@ public class CakeMakeView : BaseView
             }
             _steps[Singleton<GameModel>.Instance.CurrentStep].ReShow();
         }
-        if (_steps.Count > 1)
+        if (Singleton<GameModel>.Instance.CurrentStep + 1 < _steps.Count)
         {
-            _steps[1].LoadAllImages();
+            _steps[Singleton<GameModel>.Instance.CurrentStep + 1].LoadAllImages();
         }
     }
 

@@ -102,10 +102,10 @@ public class CookieMakeView : BaseView
             _steps[Singleton<GameModel>.Instance.CurrentStep].ReShow();
         }
         
-        // Step 1's images are preloaded. stepFinishHandler then keeps loading one step ahead.
-        if (_steps.Count > 1)
+        // The next step's images are preloaded; stepFinishHandler then keeps loading one ahead.
+        if (Singleton<GameModel>.Instance.CurrentStep + 1 < _steps.Count)
         {
-            _steps[1].LoadAllImages();
+            _steps[Singleton<GameModel>.Instance.CurrentStep + 1].LoadAllImages();
         }
     }
 

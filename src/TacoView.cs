@@ -94,9 +94,9 @@ public class TacoView : BaseView
             }
             _steps[Singleton<GameModel>.Instance.CurrentStep].ReShow();
         }
-        if (_steps.Count > 1)
+        if (Singleton<GameModel>.Instance.CurrentStep + 1 < _steps.Count)
         {
-            _steps[1].LoadAllImages();
+            _steps[Singleton<GameModel>.Instance.CurrentStep + 1].LoadAllImages();
         }
     }
 

@@ -116,7 +116,7 @@ public class RiceMakeStep10 : BaseStep
             // pan9, from 20 pan10, at 30 pan11 and finish.
             if (time >= 30)
             {
-                _materialsState.url = "SOLTEVAN1073/UI/rice/3/pan11.png";
+                _materialsState.url = "CCATS1073/UI/rice/3/pan11.png";
                 _materialsState.LoadSprite();
                 // Stopping here makes finishAniamtion run only once.
                 cooking = false;
@@ -127,7 +127,7 @@ public class RiceMakeStep10 : BaseStep
             else if (time >= 20)
             {
                 _fogAniamtion.SetFrame(0);
-                _materialsState.url = "SOLTEVAN1073/UI/rice/3/pan10.png";
+                _materialsState.url = "CCATS1073/UI/rice/3/pan10.png";
                 _materialsState.LoadSprite();
             }
             else if (time >= 10)
@@ -135,7 +135,7 @@ public class RiceMakeStep10 : BaseStep
                 _fogAniamtion.SetFrame(1);
                 _materials.gameObject.SetActive(false);
                 _materialsState.gameObject.SetActive(true);
-                _materialsState.url = "SOLTEVAN1073/UI/rice/3/pan9.png";
+                _materialsState.url = "CCATS1073/UI/rice/3/pan9.png";
                 _materialsState.LoadSprite();
             }
         }

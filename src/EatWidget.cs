@@ -355,6 +355,7 @@ public class EatWidget :BaseWidget
 				Utils.clearChild(_zhanParent);
 				
 				_photoObj.gameObject.SetActive (false);
+				_photoObj.transform.localScale = Vector3.one;
 				_photoCloseButton.enabled = true;
 				SetTimeout.add (1.0f, () => {
 					desObj.transform.DOLocalMove (new Vector3 (-800.0f, -330.0f, 0.0f), 2.0f).OnComplete(()=>{

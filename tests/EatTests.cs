@@ -95,9 +95,10 @@ public class EatTests : GameTest
         var eat = OpenEatWidget(GameType.Cake);
         var npcParent = Kit.Get<RectTransform>(eat, "_npcParent");
         var close = Kit.Get<Button>(eat, "_photoCloseButton");
+        var photo = Kit.Get<GameObject>(eat, "_photoObj");
 
         Player.Click(Kit.Get<Button>(eat, "_serveButton"));
-        Assert.True(Player.RunUntil(() => Kit.Get<GameObject>(eat, "_photoObj").activeSelf && close.enabled, 10));
+        Assert.True(Player.RunUntil(() => photo.activeSelf && close.enabled, 10));
 
         var first = npcParent.GetComponentInChildren<Armature>();
         var head = Kit.Get<RawImage>(first.GetComponent<CharecterHead>(), "head");
@@ -109,6 +110,9 @@ public class EatTests : GameTest
 
         Player.Click(close);
         Assert.True(Player.RunUntil(() => !first && npcParent.GetComponentInChildren<Armature>() != null, 10));
+        // The next customer's photo shows at its full size again.
+        Assert.True(Player.RunUntil(() => photo.activeSelf && close.enabled, 10));
+        Assert.Equal(Vector3.one, photo.transform.localScale);
 
         Player.Click(Kit.Get<Button>(eat, "_homeButton"));
         Player.Frame();

@@ -228,6 +228,7 @@ public class LockedObj : MonoBehaviour
 		if(!PluginManager.netAvailable)
 		{
 			PluginManager.Instance.internalSDk.popAlertDialog("Unlocking requires an internet connection yet it seems like you are not connected to the internet. Please check your settings or try again later.");
+			GetComponent<Image>().raycastTarget = true;
 			return;
 		}
 		
@@ -264,6 +265,7 @@ public class LockedObj : MonoBehaviour
 		}
 		else
 		{
+			GetComponent<Image>().raycastTarget = true;
 			if(fail != null)
 			{
 				fail();
@@ -282,6 +284,12 @@ public class LockedObj : MonoBehaviour
 	
 	private void OnAdsFailedHandler(AdType adType)
 	{
+		GetComponent<Image>().raycastTarget = true;
+		if(fail != null)
+		{
+			fail();
+			fail = null;
+		}
 		PlayMusic();
 		if(pop != null)
 		{

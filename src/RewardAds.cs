@@ -40,6 +40,9 @@ public class RewardAds : MonoBehaviour
 			}
 			else
 			{
+				// No video could be shown: the caller hears it as a failed video.
+				if(OnFailed != null)
+					OnFailed(AdType.VideoAds);
 				removeAdsView();
 			}
 		}

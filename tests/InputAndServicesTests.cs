@@ -321,6 +321,33 @@ public class InputAndServicesTests : GameTest
     }
 
     [Fact]
+    public void AVideoLockWithNoVideoOrASkippedOneStaysLockedAndTappable()
+    {
+        Kit.RegisterSceneManger();
+        Player.RegisterPrefab("RewardAds", () => Kit.Node<RewardAds>("RewardAds").gameObject);
+        LockedObj dish = null;
+        Player.Build(() => dish = DishLock(Stage()));
+        Player.SetField(dish, "unlockType", LockModel.UnLockType.UnLockVideo);
+        Player.Frame();
+        var image = dish.GetComponent<Image>();
+
+        Player.Tap(Kit.At(dish));
+        Player.Run(0.5f);
+        Assert.Contains(Player.Logs, l => l.Contains("no rewarded video"));
+        Assert.Null(Object.FindObjectOfType<RewardAds>());
+        Assert.True(image.raycastTarget);
+
+        // A skipped video, reported while the popup still waits for it.
+        Assert.True(Player.Click(dish.GetComponent<Button>()));
+        PluginManager.Instance.RaiseAdsReward("unlock", 1, true);
+        Assert.True(image.raycastTarget);
+        Player.Run(0.5f);
+        Assert.True(dish.gameObject.activeSelf);
+        Assert.False(PlayerPrefs.HasKey("corn0"));
+        Clean();
+    }
+
+    [Fact]
     public void ASceneChangeTriesAnInterstitialAndWithNoneShowingMovesOnAndDropsTheMask()
     {
         Kit.RegisterSceneManger();

@@ -62,8 +62,8 @@ public class FingerView : MonoBehaviour {
 		bool flag = RectTransformUtility.ScreenPointToLocalPointInRectangle(rectTransform, Input.mousePosition, canvas.worldCamera, out pos);
 		if(flag)
 		{
-			// This moves the canvas rect, not the finger.
-			rectTransform.anchoredPosition = pos;
+			// The finger, not the canvas rect, goes to the tap point.
+			GetComponent<RectTransform>().anchoredPosition = pos;
 			Instance.ShowClick(pos);
 		}
 	}

@@ -183,6 +183,27 @@ public class FrameworkTests : GameTest
     }
 
     [Fact]
+    public void AFingerClickMovesTheFingerToThePointerAndLeavesItsCanvasInPlace()
+    {
+        Kit.RegisterFinger();
+        RectTransform scene = null;
+        Player.Build(() =>
+        {
+            scene = (RectTransform)Kit.Node<Canvas>("SceneCanvas", Kit.Canvas(), 0, 0, 1920, 1080).transform;
+            ViewManager.Instance.Init(scene);
+        });
+        int clicked = 0;
+        Player.MouseMove(new Vector2(1160, 640));
+        Player.Frame();
+
+        FingerView.Instance.Click(() => clicked++);
+        Assert.Equal(Vector3.zero, scene.localPosition);
+        Assert.Equal(new Vector3(1160, 640, 0), FingerView.Instance.transform.position);
+        Player.Run(0.6f);
+        Assert.Equal(1, clicked);
+    }
+
+    [Fact]
     public void ARepeatingTimerRunsUntilRemovedAndATimerMayRemoveItself()
     {
         int ticks = 0, once = 0;

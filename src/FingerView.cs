@@ -171,6 +171,7 @@ public class FingerView : MonoBehaviour {
 
 		startPosition = _startPosition;
 		endPosition = _endPosition;
+		transform.DOKill();
 		transform.transform.position = startPosition;
 		// Toggling AutoPlay around Stop resets the frame animation to its start.
 		_animation.AutoPlay = false;
@@ -194,8 +195,8 @@ public class FingerView : MonoBehaviour {
 
 	private void showFingerMoveAnimation()
 	{
-		// Stops the loop once Hide has deactivated the finger; a tween already running still
-		// completes.
+		// Stops the loop once Hide has deactivated the finger; Hide and a new move kill the
+		// running tween.
 		if(!gameObject.activeSelf)
 		{
 			return;
@@ -228,6 +229,7 @@ public class FingerView : MonoBehaviour {
 	public void Hide()
 	{
 		_animation.Stop();
+		transform.DOKill();
 		
 		// Both timers are cancelled so a pending hide or tap callback can't fire after this.
 		if(SetTimeout.contains(Hide))

@@ -204,6 +204,24 @@ public class FrameworkTests : GameTest
     }
 
     [Fact]
+    public void AFingerMoveHiddenAndShownAgainMidPassPlaysOnlyItsOwnPasses()
+    {
+        Kit.RegisterFinger();
+        Player.Build(() => ViewManager.Instance.Init(Kit.Canvas()));
+        var finger = FingerView.Instance;
+        Vector3 start = new Vector3(1200, 300, 0), end = new Vector3(700, 300, 0);
+        finger.ShowFingerMove(start, end, 2, 1);
+        Player.Run(0.5f);
+        finger.Hide();
+        finger.ShowFingerMove(start, end, 2, 1);
+
+        Player.Run(1.5f);
+        Assert.True(finger.gameObject.activeSelf);
+        Player.Run(0.6f);
+        Assert.False(finger.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void ARepeatingTimerRunsUntilRemovedAndATimerMayRemoveItself()
     {
         int ticks = 0, once = 0;

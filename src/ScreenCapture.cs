@@ -66,7 +66,9 @@ public class ScreenCapture : MonoBehaviour {
 	}
 
 	public Texture2D CaptureTexture2D(bool haveUI){
-		return getTexture2d (Capture (haveUI));
+		Texture2D texture = getTexture2d (Capture (haveUI));
+		RenderTexture.ReleaseTemporary (_rt);
+		return texture;
 	}
 
 
@@ -85,6 +87,7 @@ public class ScreenCapture : MonoBehaviour {
 		RenderTexture.active = renderT;
 		_result.ReadPixels(new Rect(0, 0, width, height), 0, 0);
 		_result.Apply();
+		RenderTexture.active = null;
 
 		return _result;
 	}

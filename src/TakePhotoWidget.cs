@@ -66,6 +66,7 @@ public class TakePhotoWidget : BaseWidget
         photo.ReadPixels(new Rect(center.x - width / 2f, center.y - height / 2f, width, height), 0, 0);
         photo.Apply();
         RenderTexture.active = null;
+        RenderTexture.ReleaseTemporary(rt);
         return photo;
     }
 

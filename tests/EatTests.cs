@@ -42,6 +42,7 @@ public class EatTests : GameTest
 
         var picture = Singleton<GameModel>.Instance.Picture;
         Assert.Equal(new[] { 1920, 1080 }, new[] { picture.width, picture.height });
+        Assert.Null(RenderTexture.active);
         Assert.Equal(new[] { 5 }, finished);
         Assert.True(tips.activeSelf);
         Assert.False(home.activeSelf);

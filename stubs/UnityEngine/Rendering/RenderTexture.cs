@@ -14,5 +14,7 @@ namespace UnityEngine
             rt.height = height;
             return rt;
         }
+
+        public static void ReleaseTemporary(RenderTexture temp) { }
     }
 }

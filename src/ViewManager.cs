@@ -201,7 +201,8 @@ public class ViewManager : MonoBehaviour
         {
             // Prefabs must sit under Resources/UIPrefab/Views/ with the view name as the file
             // name.
-            var go = GameObject.Instantiate(Resources.Load<GameObject>("UIPrefab/Views/" + viewName)) as GameObject;
+            var prefab = Resources.Load<GameObject>("UIPrefab/Views/" + viewName);
+            var go = prefab ? GameObject.Instantiate(prefab) as GameObject : null;
             if (go)
             {
                 attachAndReset(go, this.ViewParent);

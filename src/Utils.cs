@@ -73,9 +73,9 @@ public static class Utils
         go.gameObject.SetActive(true);
         if (parent != null)
         {
-            // Always passes true, so the clone keeps its local transform values whatever the third
-            // argument says.
-            setParent(go.transform, parent, true);
+            // With notModifyTransform the clone keeps its local transform values; without it, its
+            // world pose.
+            setParent(go.transform, parent, notModifyTransform);
         }
         return go;
     }

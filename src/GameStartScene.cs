@@ -14,6 +14,8 @@ public class GameStartScene : BaseScene
         AndroidJavaClass javaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject currentActivity = javaClass.GetStatic<AndroidJavaObject>("currentActivity");
         currentActivity.Call("sendEnterGame");
+        currentActivity.Dispose();
+        javaClass.Dispose();
     }
     public override void Awake()
     {

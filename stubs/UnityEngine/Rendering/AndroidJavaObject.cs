@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's AndroidJavaObject, the Android bridge (plain: no device; calls are logged).
 namespace UnityEngine
 {
-    public class AndroidJavaObject
+    public class AndroidJavaObject : System.IDisposable
     {
         private readonly string _name;
 
@@ -18,5 +18,7 @@ namespace UnityEngine
         {
             Debug.Log("AndroidJavaObject " + _name + "." + methodName + "(" + string.Join(", ", args ?? new object[0]) + ")");
         }
+
+        public void Dispose() { }
     }
 }

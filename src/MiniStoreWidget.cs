@@ -91,10 +91,10 @@ public class MiniStoreWidget : BaseWidget
 
 	private void getForFreeButtonClickHandler() {
 		AudioManager.Instance.PlaySoundEffect(SoundConfig.Sound_ClickButton);
-		// startShowVideoCall runs even if unlockByVideo returned early because there was no
-		// network.
+		// startShowVideoCall runs only when there is a network, as unlockByVideo returns early
+		// without one.
 		unlockByVideo ();
-		if (startShowVideoCall != null) {
+		if (PluginManager.netAvailable && startShowVideoCall != null) {
 			startShowVideoCall ();
 			startShowVideoCall = null;
 		}

@@ -115,7 +115,7 @@ public class FrameworkTests : GameTest
         Player.Build(() =>
         {
             anim = Kit.Node<PositionAnimation>("bowl", Kit.Node("table", Kit.Canvas(), 100, 50).transform);
-            anim.space = (Space)0; // the engine's Space.World
+            anim.space = Space.World;
             anim.isAutoPlay = true;
             anim.DelayTime = 0.5f;
             anim.positionList = new List<Vector3> { start, end };

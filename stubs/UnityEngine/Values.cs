@@ -43,5 +43,5 @@ namespace UnityEngine
 
 namespace UnityEngine
 {
-    public enum Space { Self = 1 }
+    public enum Space { World = 0, Self = 1 }
 }

@@ -147,6 +147,7 @@ public class CookieTests : GameTest
         Assert.True(Kit.Get<List<DynamicAsset>>(step, "_paintFinishs")[1].gameObject.activeSelf);
         Assert.True(Kit.Get<Button>(step, "_nextButton").gameObject.activeSelf);
         Assert.True(Kit.Get<DynamicAsset>(pen, "_clickItem").gameObject.activeSelf);
+        Assert.False(Kit.Get<bool>(step, "frostingPenDrag"));   // the pen sent home ended its drag for the step
         NoExceptions();
     }
 

@@ -54,6 +54,7 @@ public class CookieMakeStep1 : BaseStep
     bool isBlending = false;
     Vector3 position = Vector3.one;
     float time = 0f;
+    IEnumerator blending;
     /// <summary>
     /// Init places every tool off-screen with input disabled. Begin then slides them in one after
     /// another, and each stage enables only the next interaction.
@@ -569,10 +570,12 @@ public class CookieMakeStep1 : BaseStep
 
 				isBlending = true;
                 _bowlMaterials.GetComponent<ScaleAnimation>().Play();
-				// A new coroutine is started each time the blender enters the bowl. Any earlier
-				// one ends within a frame, because isBlending was set to false when the blender
-				// left.
-				StartCoroutine(blendFlourAndBaking());
+				// A new coroutine is started each time the blender enters the bowl, and the earlier
+				// one is stopped: within its 0.2 s start wait it would not see that the blender
+				// had left, and two loops would stir.
+				if (blending != null) StopCoroutine(blending);
+				blending = blendFlourAndBaking();
+				StartCoroutine(blending);
 			}
 		}
 		else

@@ -43,7 +43,15 @@ public class CookieTests : GameTest
 
         var blender = Kit.Get<UGUIDrag>(step, "_blenderHand");
         Assert.True(Player.RunUntil(() => blender.canDrag, 5));
-        Stir(blender, Kit.At(Kit.Find("trigger_Bowl")), () => blender.canDrag);
+        // In, out and in again within the stir's 0.2 s start wait: one stir loop, so the mixing sound plays while it stirs.
+        Vector2 bowl = Kit.At(Kit.Find("trigger_Bowl"));
+        int quiet = 0;
+        Stir(blender, bowl, () =>
+        {
+            quiet += AudioManager.Instance.GetMusicByPath(SoundConfig.Sound_LiquidMixing).isPlaying ? 0 : 1;
+            return blender.canDrag;
+        }, bowl, bowl + new Vector2(400, 0));
+        Assert.InRange(quiet, 0, 3);
         Assert.True(Player.RunUntil(() => finished == 0, 5));
 
         Assert.False(step.gameObject.activeSelf);
@@ -175,11 +183,16 @@ public class CookieTests : GameTest
         Player.Frame();
     }
 
-    // Holds the tool from where it is onto the point and keeps it moving there while stirring() holds.
-    static void Stir(UGUIDrag tool, Vector2 at, Func<bool> stirring)
+    // Holds the tool from where it is (through the points via) onto the point and keeps it moving there while stirring() holds.
+    static void Stir(UGUIDrag tool, Vector2 at, Func<bool> stirring, params Vector2[] via)
     {
         Player.MouseDown(Kit.At(tool));
         Player.Frame();
+        foreach (var point in via)
+        {
+            Player.MouseMove(point);
+            Player.Frame();
+        }
         for (int i = 0; stirring() && i < 2000; i++)
         {
             Player.MouseMove(at + new Vector2(i % 2 == 0 ? -15 : 15, 0));

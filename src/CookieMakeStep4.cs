@@ -45,6 +45,7 @@ public class CookieMakeStep4 : BaseStep {
 
     bool isBlending = false;
     Vector3 position = Vector3.one;
+    IEnumerator blending;
 
     /// <summary>
     /// Only the bowl trigger starts active, so the step opens in the tool-choosing phase.
@@ -371,7 +372,11 @@ public class CookieMakeStep4 : BaseStep {
             _mixture.gameObject.SetActive(true);
             _mixture.GetComponent<ScaleAnimation>().Play();
         }
-        StartCoroutine(blendingMaterials());
+        // The loop started by an earlier entry is stopped: within its 0.1 s start wait it would
+        // not see that the tool had left, and two loops would mix.
+        if (blending != null) StopCoroutine(blending);
+        blending = blendingMaterials();
+        StartCoroutine(blending);
     }
 
     IEnumerator blendingMaterials()

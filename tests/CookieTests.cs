@@ -48,7 +48,7 @@ public class CookieTests : GameTest
         int quiet = 0;
         Stir(blender, bowl, () =>
         {
-            quiet += AudioManager.Instance.GetMusicByPath(SoundConfig.Sound_LiquidMixing).isPlaying ? 0 : 1;
+            quiet += AudioManager.Instance.GetMusicByPath(SoundConfig.Sound_LiquidMixing)?.isPlaying == true ? 0 : 1;
             return blender.canDrag;
         }, bowl, bowl + new Vector2(400, 0));
         Assert.InRange(quiet, 0, 3);
@@ -89,7 +89,16 @@ public class CookieTests : GameTest
 
         Player.Drag(Kit.At(blender), Kit.At(Kit.Find("trigger_bowl")));   // picks it: it drops into the bowl
         Player.Run(1);
-        Stir(blender, Kit.At(T(_steps[3], "_triggerMix")), () => blender.enabled);   // the next drag confirms and stirs
+        // The next drag confirms and stirs; in, out and in again within the mix's 0.1 s start wait, one mix loop runs, so
+        // the mixing sound plays while it stirs.
+        Vector2 mix = Kit.At(T(_steps[3], "_triggerMix"));
+        int quiet = 0;
+        Stir(blender, mix, () =>
+        {
+            quiet += AudioManager.Instance.GetMusicByPath(SoundConfig.Sound_LiquidMixing)?.isPlaying == true ? 0 : 1;
+            return blender.enabled;
+        }, mix + new Vector2(20, 0), mix + new Vector2(400, 0));
+        Assert.InRange(quiet, 0, 3);
 
         Assert.True(Player.RunUntil(() => _steps[4].gameObject.activeSelf, 5));
         NoExceptions();

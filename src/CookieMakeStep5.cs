@@ -38,6 +38,7 @@ public class CookieMakeStep5 : BaseStep
     /// </summary>
     Vector3 stickChange = new Vector3(1, -1, 1);
     bool forward = true;
+    IEnumerator making;
 
     public override void Init()
     {
@@ -219,7 +220,11 @@ public class CookieMakeStep5 : BaseStep
             _stick.transform.localEulerAngles = new Vector3(0, 0, 90f);
         else
             _stick.transform.localEulerAngles = Vector3.zero;
-        StartCoroutine(makingMaterials());
+        // The loop started by an earlier entry is stopped: before its next frame it would not see
+        // that the stick had left, and two loops would roll.
+        if (making != null) StopCoroutine(making);
+        making = makingMaterials();
+        StartCoroutine(making);
     }
 
     /// <summary>

@@ -387,6 +387,9 @@ public class CookieMakeStep9 : BaseStep
         else if (nextClickNumber == 1)
         {
 
+            // Counted at once, so a decoration picked in the next 0.5 s, which shows Next again,
+            // cannot end the step a second time.
+            nextClickNumber++;
             SetTimeout.add(0.5f, () => {
                 _decEffect.gameObject.SetActive(false);
                 ShowNextButton(false);

@@ -5,7 +5,7 @@ using DG.Tweening;
 
 /// <summary>
 /// Frosting step: the player picks one of 12 pens, paints the cookie until at most 15% is left
-/// uncovered, then picks one of 4 decorations; the second Next press ends the step.
+/// uncovered, then picks one of 5 decorations; the second Next press ends the step.
 /// </summary>
 public class CookieMakeStep9 : BaseStep
 {
@@ -370,8 +370,8 @@ public class CookieMakeStep9 : BaseStep
             parent.transform.parent.parent.DOLocalMove(new Vector3(0, -703, 0), 0.8f).OnComplete(() => {
 
                 Utils.clearChild(grid);
-                // index now counts decorations from 4 down to 1; it is pre-decremented first in
-                // decAnimation.
+                // index now counts decorations from 5 down to 1; decAnimation uses it before it
+                // counts down.
                 index = 5;
 
                 Singleton<LockModel>.Instance.LockedID = "CookieMakeView_Step10_";
@@ -406,7 +406,7 @@ public class CookieMakeStep9 : BaseStep
     private void decAnimation()
     {
         string url = _decUrl+ index.ToString()+".png";
-        // The first decoration (4) waits for its widget callback; the rest follow every 0.2 s.
+        // Decoration 4 waits for its widget callback; the others follow every 0.2 s.
         if (index == 4)
         {
             _decWidget.InitClickData(url, index, () => { index--; if (index > 0) { decAnimation(); } });

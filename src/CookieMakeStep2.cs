@@ -57,6 +57,7 @@ public class CookieMakeStep2 : BaseStep
         _finishMaterial.Add("milk", false);
         _finishMaterial.Add("butter", false);
         _finishMaterial.Add("mix", false);
+        send = false;
 
         _bg.transform.SetAsLastSibling();
         _bg.gameObject.SetActive(true);
@@ -123,6 +124,7 @@ public class CookieMakeStep2 : BaseStep
     private void eggsInit()
     {
         showEggFinger = false;
+        eggsNumber = 0;
         _eggsParent.localPosition = new Vector3(-565, 284, 0);
         for (int i = 0; i < _drageggs.Count; i++)
         {
@@ -155,6 +157,7 @@ public class CookieMakeStep2 : BaseStep
     private void milkInit()
     {
         _milk.transform.localPosition = new Vector3(307, -752, 0);
+        _milk.GetComponent<Button>().onClick.RemoveListener(milkClickHandler);
         _milk.GetComponent<Button>().onClick.AddListener(milkClickHandler);
         _milk.GetComponent<Button>().enabled = false;
     }
@@ -198,7 +201,9 @@ public class CookieMakeStep2 : BaseStep
 
     private void butterInit()
     {
+        butterNumber = 1;
         _butterParent.transform.localPosition = new Vector3(532, 287, 0);
+        _butterParent.GetComponent<Button>().onClick.RemoveListener(butterClickHandler);
         _butterParent.GetComponent<Button>().onClick.AddListener(butterClickHandler);
         _butterParent.GetComponent<Button>().enabled = false;
     }
@@ -266,6 +271,7 @@ public class CookieMakeStep2 : BaseStep
     private void bowlMixInit()
     {
         _bowlMixParent.localPosition = new Vector3(-631, 428, 0);
+        _bowlMixButton.onClick.RemoveListener(bowlMixClickHandler);
         _bowlMixButton.onClick.AddListener(bowlMixClickHandler);
         _bowlMixButton.enabled = false;
     }

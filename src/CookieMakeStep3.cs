@@ -63,6 +63,7 @@ public class CookieMakeStep3 : BaseStep
         candyInit();
         chocolateInit();
         begin = false;
+        index = 6;
 
     }
     public override void Begin()
@@ -206,6 +207,7 @@ public class CookieMakeStep3 : BaseStep
     {
 		_vanilla.gameObject.SetActive(false);
         _vanilla.transform.localPosition = new Vector3(562, -331, 0);
+        _vanilla.onClick.RemoveListener(vanillaClickHandler);
         _vanilla.onClick.AddListener(vanillaClickHandler);
         _vanilla.enabled = false;
     }
@@ -288,6 +290,7 @@ public class CookieMakeStep3 : BaseStep
     {
 		_strawberry.gameObject.SetActive(false);
         _strawberry.transform.localPosition = new Vector3(626, -300, 0);
+        _strawberry.onClick.RemoveListener(strawberryClickHandler);
         _strawberry.onClick.AddListener(strawberryClickHandler);
         _strawberry.enabled = false;
     }
@@ -393,8 +396,10 @@ public class CookieMakeStep3 : BaseStep
 		// The drag stays disabled until the spoon animation finishes after the click. This makes
 		// the player tap before dragging.
 		_spoonForGreentea.enabled = false;
+		_spoonForGreentea.GetComponent<Button>().onClick.RemoveListener(greenteaClickHandler);
 		_spoonForGreentea.GetComponent<Button>().onClick.AddListener(greenteaClickHandler);
 		_spoonForGreentea.GetComponent<Button>().enabled = false;
+		_spoonForGreentea.OnBeginDragAction -= greenteaSpoonDragBegin;
 		_spoonForGreentea.OnBeginDragAction += greenteaSpoonDragBegin;
 	}
 	void greenteaEnterAnimation()
@@ -405,12 +410,11 @@ public class CookieMakeStep3 : BaseStep
         {            
 			_spoonForGreentea.GetComponent<Button>().enabled = true;
 			_spoonForGreentea.GetComponent<Image>().raycastTarget = true;
+            // The drop trigger comes on with each entrance, since Init turns it off.
+            _greenteaTrigger.SetActive(true);
 
             if (firstShowGreentea)
             {
-                // The drop trigger is activated only on the first entrance. It is not enabled
-                // anywhere else in this class.
-                _greenteaTrigger.SetActive(true);
                 FingerView.Instance.ShowFinger(_greenteaParent.transform.position);
                 firstShowGreentea = false;
             }
@@ -462,6 +466,7 @@ public class CookieMakeStep3 : BaseStep
 	{
 		_lemonParent.gameObject.SetActive(false);
 		_lemonParent.transform.localPosition = new Vector3(33, 700, 0);
+		_lemonParent.onClick.RemoveListener(lemonClickHandler);
 		_lemonParent.onClick.AddListener(lemonClickHandler);
 		_lemonParent.enabled = false;
         _lemonEffect.SetActive(false);
@@ -525,6 +530,7 @@ public class CookieMakeStep3 : BaseStep
     {
         _candyParent.gameObject.SetActive(false);
         _candyParent.transform.localPosition = new Vector3(520, 0, 0);
+        _candyButton.onClick.RemoveListener(candyClickHandler);
         _candyButton.onClick.AddListener(candyClickHandler);
         _candyButton.enabled = false;
 	}
@@ -637,11 +643,15 @@ public class CookieMakeStep3 : BaseStep
     void chocolateInit()
     {
         _chocolateButton.gameObject.SetActive(false);
+        _chocolateButton.onClick.RemoveListener(chocolateClickHandler);
         _chocolateButton.onClick.AddListener(chocolateClickHandler);
         _chocolateButton.enabled = false;
         _chocolateButton.transform.localPosition = new Vector3(-600, 264, 0);
-        // The plate is reset to its uncut frame, so on a re-Init the chocolate starts from the
-        // first frame again.
+        chocolateClickNumber = 0;
+        // The plate is shown and reset to its uncut frame, and the bowl's chocolate hidden, so on
+        // a re-Init the chocolate starts from the first frame again.
+        _plateChocolate.gameObject.SetActive(true);
+        _bowlChocolate.gameObject.SetActive(false);
         _plateChocolate.url = "CCATS1073/UI/cookie/2-4/chocolate/cut_dark_chocolate0.png";
         _plateChocolate.LoadSprite();
     }

@@ -631,8 +631,7 @@ public class CookieMakeStep3 : BaseStep
         }
 		AudioManager.Instance.StopMusicByPath(SoundConfig.Sound_SpillCornKernal);
 		AudioManager.Instance.PlaySoundEffect(SoundConfig.VO_Nice);
-        // Rotates to Vector3.one, which is (1,1,1) degrees, not back to zero.
-        _candyParent.transform.DOLocalRotate(Vector3.one, 0.4f);
+        _candyParent.transform.DOLocalRotate(Vector3.zero, 0.4f);
 		_candyParent.DOLocalMove(new Vector3(0, 264, 0), 0.6f)
 			.OnComplete(() => 
 			{

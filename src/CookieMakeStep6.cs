@@ -25,13 +25,18 @@ public class CookieMakeStep6 : BaseStep
     public override void Init()
     {
         base.Init();
-        // Cleared first so a repeated Init does not attach this handler twice.
+        // Cleared first so a repeated Init does not attach these handlers twice.
         _nextButton.onClick.RemoveAllListeners();
         _nextButton.onClick.AddListener(nextButtonClickHandler);
+        _body.onClick.RemoveListener(bodyClickHandler);
         _body.onClick.AddListener(bodyClickHandler);
+        _heart.onClick.RemoveListener(heartClickHandler);
         _heart.onClick.AddListener(heartClickHandler);
+        _hat.onClick.RemoveListener(hatClickHandler);
         _hat.onClick.AddListener(hatClickHandler);
+        _round.onClick.RemoveListener(roundClickHandler);
         _round.onClick.AddListener(roundClickHandler);
+        _skull.onClick.RemoveListener(skullClickHandler);
         _skull.onClick.AddListener(skullClickHandler);
 
         // Every cutter starts hidden, off-screen or scaled to zero, and disabled. Each one is

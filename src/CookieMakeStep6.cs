@@ -112,7 +112,7 @@ public class CookieMakeStep6 : BaseStep
         // marks the end of all exit tweens before the finish message is sent.
         _hat.transform.DOScale(0, 0.6f).OnComplete(delegate
         {
-            showNextButton(true);
+            showNextButton(false);
             SendFinishMessage();
         });
         _skull.transform.DOLocalMove(new Vector3(-574, -739, 0), 0.5f);

@@ -83,8 +83,10 @@ public class CookieMakeStep1 : BaseStep
         _sifterlFlour.gameObject.SetActive(false);
         _griddle.transform.localPosition = new Vector3(666, 40);
         _griddle.GetComponent<Button>().enabled = false;
+        _griddle.GetComponent<Button>().onClick.RemoveListener(griddleClickHandler);
         _griddle.GetComponent<Button>().onClick.AddListener(griddleClickHandler);
         _sifterlFlour.gameObject.SetActive(false);
+        _spoonForFlour.GetComponent<Button>().onClick.RemoveListener(spoonForFlourClickHandler);
         _spoonForFlour.GetComponent<Button>().onClick.AddListener(spoonForFlourClickHandler);
         _spoonForFlour.GetComponent<Button>().enabled = false;
         _spoonForFlour.OnBeginDragAction += spoonForFlourDragBegin;
@@ -93,6 +95,7 @@ public class CookieMakeStep1 : BaseStep
         _bakingPowder.transform.localPosition = new Vector3(-476f,290f,0f);
         _spoonForBakingPowder.gameObject.SetActive(false);
         _spoonForBakingPowder.transform.localPosition = new Vector3(-418f,-21f,0f);
+		_spoonForBakingPowder.GetComponent<Button>().onClick.RemoveListener(spoonForBakingPowderClickHandler);
 		_spoonForBakingPowder.GetComponent<Button>().onClick.AddListener(spoonForBakingPowderClickHandler);
 		_spoonForBakingPowder.GetComponent<Button>().enabled = false;
 		_spoonForBakingPowder.OnBeginDragAction += spoonForBakingPowderDragBegin;

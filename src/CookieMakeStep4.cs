@@ -149,6 +149,8 @@ public class CookieMakeStep4 : BaseStep {
     {
         _shellBreaking.canDrag = false;
         _shellBreaking.transform.localPosition = new Vector3(-645f, 101f, 0f);
+        _shellBreaking.OnBeginDragAction -= shellBreakingDragBegin;
+        _shellBreaking.OnEndDragAction -= shellBreakingDragEnd;
         _shellBreaking.OnBeginDragAction += shellBreakingDragBegin;
         _shellBreaking.OnEndDragAction += shellBreakingDragEnd;   
     }
@@ -258,6 +260,8 @@ public class CookieMakeStep4 : BaseStep {
         _blenderHand.GetComponent<UnityEngine.UI.Image>().raycastTarget = true;
         _blenderHand.canDrag = false;
         _blenderHand.transform.localPosition = new Vector3(619f, 0f, 0f);
+        _blenderHand.OnBeginDragAction -= blenderDragBegin;
+        _blenderHand.OnEndDragAction -= blenderDragEnd;
         _blenderHand.OnBeginDragAction += blenderDragBegin;
         _blenderHand.OnEndDragAction += blenderDragEnd;
     }

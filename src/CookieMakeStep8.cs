@@ -56,10 +56,12 @@ public class CookieMakeStep8 : BaseStep
 		_pan.gameObject.SetActive(false);
 		_pan.transform.localPosition = new Vector3(-10, -725, 0);
 
-		// These listeners are added without clearing, so every Init call adds one more handler to
-		// each button.
+		// Each handler is taken off before it is added, so a repeated Init does not add it twice.
+		_coverButton.onClick.RemoveListener(coverButtonClickHandler);
 		_coverButton.onClick.AddListener(coverButtonClickHandler);
+		_timeButton.onClick.RemoveListener(timeButtonClickHandler);
 		_timeButton.onClick.AddListener(timeButtonClickHandler);
+		_temperatureButton.onClick.RemoveListener(temperatureClickHandler);
 		_temperatureButton.onClick.AddListener(temperatureClickHandler);
 	}
 

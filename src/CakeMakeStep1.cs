@@ -106,6 +106,7 @@ public class CakeMakeStep1 : BaseStep
         // Both the drag and the button stay off until the spoon finishes its entry path.
         _spoonForBakingPowder.enabled = false;
         _spoonForBakingPowder.OnBeginDragAction += spoonForBakingPowderDragBegin;
+        _spoonForBakingPowder.GetComponent<Button>().onClick.RemoveListener(spoonForBakingPowderClickHandler);
         _spoonForBakingPowder.GetComponent<Button>().onClick.AddListener(spoonForBakingPowderClickHandler);
         _spoonForBakingPowder.GetComponent<Button>().enabled = false;
     }
@@ -189,6 +190,7 @@ public class CakeMakeStep1 : BaseStep
     private void milkInit()
     {
         _milk.transform.localPosition = new Vector3(26, 836, 0);
+        _milk.GetComponent<Button>().onClick.RemoveListener(milkClickHandler);
         _milk.GetComponent<Button>().onClick.AddListener(milkClickHandler);
         // The button stays disabled until milkAnimation brings the carton on-screen.
         _milk.GetComponent<Button>().enabled = false;
@@ -245,6 +247,7 @@ public class CakeMakeStep1 : BaseStep
         // slid in.
         _salt.enabled = false;
         _salt.transform.localPosition = new Vector3(480, 232, 0);
+        _salt.onClick.RemoveListener(saltClickHandler);
         _salt.onClick.AddListener(saltClickHandler);
     }
 
